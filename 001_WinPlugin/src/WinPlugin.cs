@@ -3,6 +3,9 @@
 using System;
 using System.IO;
 using System.Diagnostics;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
 
 namespace WinPlugin {
     public class WinApp {
@@ -27,14 +30,19 @@ namespace WinPlugin {
         }
 
         /// <summary>
-        /// Returns an empty string for any input, so the decoded text is never recovered.
+        /// Turns \uXXXX escapes into their characters; then, if the text is UTF-8 bytes read as
+        /// Latin-1, decodes those bytes as UTF-8. Other text comes back unchanged.
         /// </summary>
         public static string decodeToUtf8(string str) {
-            return "";
+            if (str == null) return "";
+            str = System.Text.RegularExpressions.Regex.Replace(str, @"\\u([0-9a-fA-F]{4})", m => ((char)Convert.ToInt32(m.Groups[1].Value, 16)).ToString());
+            foreach (char c in str) if (c > 0xFF) return str;
+            try { return new UTF8Encoding(false, true).GetString(Encoding.Latin1.GetBytes(str)); }
+            catch (DecoderFallbackException) { return str; }
         }
         
         public static string decodeHTML(string jsonString) {
-            return "";
+            return System.Net.WebUtility.HtmlDecode(jsonString);
         }
 
         public static int GetNetworkType() {
@@ -42,35 +50,30 @@ namespace WinPlugin {
         }
 
         public static Stream GetFileStream(string fileName) {
-            Stream filestream = null;
+            Stream filestream = File.Open(fileName, FileMode.Open);
             return filestream;
         }
 
-        public static void CreateFile(string path) { }
+        public static void CreateFile(string path) { File.Create(path).Dispose(); }
 
-        public static void DeleteFile(string path) { }
+        public static void DeleteFile(string path) { File.Delete(path); }
 
-        public static void CopyFileWithOverwrite(string from, string to) { }
+        public static void CopyFileWithOverwrite(string from, string to) { File.Copy(from, to, true); }
 
         public int MemoryUsageLimit() {
             return 0;
         }
 
         public static long GetFileSize(string path) {
-            return 0;
+            return File.Exists(path) ? new FileInfo(path).Length : 0;
         }
 
-        /// <summary>
-        /// Always true, even for paths that CreateFile never produced, while GetFileStream and
-        /// Filestream_metro.getStream return null. Callers that check existence first and then open
-        /// the file will get a null Stream.
-        /// </summary>
         public static bool isFileExist(string path) {
-            return true;
+            return File.Exists(path);
         }
         public class Filestream_metro {
             public static Stream getStream(string path, FileMode mode, FileAccess access) {
-                return null;
+                return new FileStream(path, (System.IO.FileMode)mode, (System.IO.FileAccess)access);
             }
 
             /// <summary>
@@ -97,87 +100,87 @@ namespace WinPlugin {
         }
 
         public class MetroBinaryReader {
-            public MetroBinaryReader(string path) { }
+            BinaryReader reader;
+
+            public MetroBinaryReader(string path) { reader = new BinaryReader(File.OpenRead(path)); }
 
             public int getBaseStreamLenght() {
-                return 0;
+                return (int)reader.BaseStream.Length;
             }
 
             public int ReadInt32() {
-                int result = 0;
+                int result = reader.ReadInt32();
                 return result;
             }
 
             public long ReadInt64() {
-                long result = 0;
+                long result = reader.ReadInt64();
                 return result;
             }
 
             public bool ReadBoolean() {
-                bool result = false;
+                bool result = reader.ReadBoolean();
                 return result;
             }
 
             public float ReadSingle() {
-                float result = 0.0f;
+                float result = reader.ReadSingle();
                 return result;
             }
 
             public byte ReadByte() {
-                byte result = 0;
+                byte result = reader.ReadByte();
                 return result;
             }
 
             public sbyte ReadSByte() {
-                sbyte result = 0;
+                sbyte result = reader.ReadSByte();
                 return result;
             }
 
             public byte[] ReadBytes(int count) {
-                byte[] result = new byte[0];
+                byte[] result = reader.ReadBytes(count);
                 return result;
             }
 
             public TimeSpan ReadTimeSpan() {
-                return TimeSpan.Zero;
+                return new TimeSpan(reader.ReadInt64());
             }
 
             /// <summary>
-            /// Returns the current local time, not a fixed value, so two reads never give the same
-            /// result and the value changes between runs.
+            /// Reads the DateTime.ToBinary value that WriteDateTime writes, so the Kind comes back too.
             /// </summary>
             public DateTime ReadDateTime() {
-                return DateTime.Now;
+                return DateTime.FromBinary(reader.ReadInt64());
             }
 
-            public void Close() { }
+            public void Close() { reader.Close(); }
         }
 
         public class MetroBinaryWriter {
-            public MetroBinaryWriter(string path) { }
+            BinaryWriter writer;
 
-            public void WriteInt32(int value) { }
+            public MetroBinaryWriter(string path) { writer = new BinaryWriter(File.Create(path)); }
 
-            /// <summary>
-            /// Takes an int, not a long, so a long argument needs an explicit cast to compile.
-            /// </summary>
-            public void WriteInt64(int value) { }
+            public void WriteInt32(int value) { writer.Write(value); }
 
-            public void WriteBoolean(bool value) { }
+            public void WriteInt64(long value) { writer.Write(value); }
 
-            public void WriteSingle(float value) { }
+            public void WriteBoolean(bool value) { writer.Write(value); }
+
+            public void WriteSingle(float value) { writer.Write(value); }
             
-            public void WriteByte(byte value) { }
+            public void WriteByte(byte value) { writer.Write(value); }
 
-            public void WriteSByte(sbyte value) { }
+            public void WriteSByte(sbyte value) { writer.Write(value); }
 
-            public void WriteBytes(byte[] value) { }
+            public void WriteBytes(byte[] value) { writer.Write(value); }
 
-            public void WriteDateTime(DateTime value) { }
+            public void WriteDateTime(DateTime value) { writer.Write(value.ToBinary()); }
 
-            public void WriteTimeSpan(TimeSpan value) { }
+            public void WriteTimeSpan(TimeSpan value) { writer.Write(value.Ticks); }
 
-            public void Close() { }
+            public void Close() { writer.Close(); }
         }
     }
 
@@ -197,12 +200,11 @@ namespace WinPlugin {
 
         public static void RefreshCache() { }
         /// <summary>
-        /// Always true, so callers treat the app as fully licensed even though isProductActive
-        /// reports every product as inactive.
+        /// False, as IsProductAlreadyPurchased is for every product: this store sells nothing.
         /// </summary>
         public static bool IsFull {
             get {
-                return true;
+                return false;
             }
         }
 
@@ -210,39 +212,69 @@ namespace WinPlugin {
 
         public void ReportUnfulfilledConsumables() { }
 
-        public static bool isProductActive(string ProductID) {
+        public static bool IsProductAlreadyPurchased(string ProductID) {
             return false;
         }
 
         /// <summary>
-        /// Invokes PurchaseCompleted without a null check, so a caller must assign that delegate
-        /// before calling, or this throws NullReferenceException. The result passed is
-        /// PurchaseAppResult, which stays false unless OnLicenseChanged has run on this instance.
+        /// Reports to PurchaseCompleted, if assigned, PurchaseAppResult, which stays false unless
+        /// OnLicenseChanged has run since InicializePurchaseSystem.
         /// </summary>
         public void PurchaseApp(bool isNeedValidate = false) {
-            PurchaseCompleted(PurchaseAppResult, APPLICATION);
+            if (PurchaseCompleted != null) PurchaseCompleted(PurchaseAppResult, APPLICATION);
         }
 
         /// <summary>
-        /// Like PurchaseApp, this requires PurchaseCompleted to be assigned first. It reports
-        /// PurchaseProductResult for the given ID, which is false unless OnLicenseChanged has run
-        /// on this instance.
+        /// Like PurchaseApp, it reports to PurchaseCompleted, if assigned, PurchaseProductResult
+        /// for the given ID, which is false unless OnLicenseChanged has run since
+        /// InicializePurchaseSystem.
         /// </summary>
         public void PurchaseProduct(string ProductID, bool isConsumable = false, bool isNeedValidate = false) {
-            PurchaseCompleted(PurchaseProductResult, ProductID);
+            if (PurchaseCompleted != null) PurchaseCompleted(PurchaseProductResult, ProductID);
         }
 
         /// <summary>
-        /// This is the only place that sets the two purchase results to true. It is private and not
-        /// called from the shown code, so on a fresh instance both purchase methods report failure.
+        /// This is the only place that sets the two purchase results to true. The program never
+        /// calls it; only tests do (internal, visible to Tests), to make a purchase succeed.
         /// </summary>
-        void OnLicenseChanged() {
+        internal static void OnLicenseChanged() {
             PurchaseAppResult = true;
             PurchaseProductResult = true;
         }
 
-        bool PurchaseAppResult;
-        bool PurchaseProductResult;
+        static bool PurchaseAppResult;
+        static bool PurchaseProductResult;
+
+        public static bool isSystemInicialized;
+        static Action<string> finishPurchase;
+        static Action<PluginConstants.PurchaseTransactionResult> restorePurchase;
+
+        /// <summary>
+        /// Starts a store session that answers unpaid: purchases fail until OnLicenseChanged runs.
+        /// </summary>
+        public static void InicializePurchaseSystem(string[] productIDs, Action<string> finish,
+        Action<PluginConstants.PurchaseTransactionResult> restore, CompleteInitialization initialized) {
+            finishPurchase = finish;
+            restorePurchase = restore;
+            PurchaseAppResult = PurchaseProductResult = false;
+            isSystemInicialized = true;
+            if (initialized != null) initialized(new Dictionary<string, string>(), new List<string>());
+        }
+
+        public static void StartPurchaseProduct(string ProductID, Action<PluginConstants.PurchaseTransactionResult> callBack,
+        bool isConsumable = false) {
+            StartPurchaseProductWithVerify(ProductID, callBack, isConsumable, null);
+        }
+
+        /// <summary>
+        /// A failed purchase reaches only callBack; a successful one also reaches the finish callback.
+        /// </summary>
+        public static void StartPurchaseProductWithVerify(string ProductID, Action<PluginConstants.PurchaseTransactionResult> callBack,
+        bool isConsumable, string token) {
+            if (PurchaseProductResult && finishPurchase != null) finishPurchase(ProductID);
+            if (callBack != null) callBack(PurchaseProductResult ? PluginConstants.PurchaseTransactionResult.TransactionSuccess
+                : PluginConstants.PurchaseTransactionResult.TransactionFailed);
+        }
 
         public class LicenseInformation {
             public bool isTrial;
@@ -253,7 +285,7 @@ namespace WinPlugin {
         /// Returns the caller's default unchanged, so whatever the caller passes in is the price
         /// that gets shown.
         /// </summary>
-        public static string GetPrice(string ProductID, string defaultPrice) {
+        public static string getPrice(string ProductID, string defaultPrice) {
             return defaultPrice;
         }
 
@@ -269,27 +301,50 @@ namespace WinPlugin {
 
         public enum DialogResult {
             firstButton = 0,
+            DialogOk = firstButton,
             secondButton = 1
         }
 
         public delegate void OpenURLResult(bool result);
 
-        public static bool isNetworkAvaliable() {
+        public static bool IsNetworkAvailable() {
             return true;
         }
 
-        public static string GetCurrentAppName() {
+        public static string GetBundleName() {
             return "AppName";
         }
 
-        public static void messageBox(string message, string caption, string buttonTitle = "OK",
-        ButtonListenerInDialog callBack = null) { }
+        /// <summary>
+        /// This machine has no native dialogs: ShowAlert and ShowDialog print caption, message and
+        /// buttons to the console and answer with the first (default) button.
+        /// </summary>
+        public static void ShowAlert(string caption, string message, string buttonTitle = "OK",
+        ButtonListenerInDialog callBack = null) {
+            Console.WriteLine("Alert: " + caption + " | " + message + " | [" + buttonTitle + "]");
+            if (callBack != null) callBack(DialogResult.firstButton);
+        }
 
-        public static void dialog(string message, string caption, string Button1Tag, string Button2Tag,
-        ButtonListenerInDialog callBack) { }
+        public static void ShowDialog(string caption, string message, string Button1Tag, string Button2Tag,
+        ButtonListenerInDialog callBack) {
+            Console.WriteLine("Dialog: " + caption + " | " + message + " | [" + Button1Tag + "] [" + Button2Tag + "]");
+            if (callBack != null) callBack(DialogResult.firstButton);
+        }
 
-        public static string GetCurrentLanguage() {
-            return "CurrentLanguage";
+        public static void NSlog(string message) {
+            Console.WriteLine(message);
+        }
+
+        public static void SetLocalNotification(string message, int seconds, int badgeNumber, string soundFile) {
+            NotificationManager.CreateNewAlarm(message, DateTime.Now.AddSeconds(seconds), "defaultAlarm", soundFile);
+        }
+
+        public static void ClearLocalNotifications() {
+            NotificationManager.CanselAlarm("defaultAlarm");
+        }
+
+        public static string GetSystemLanguageInString() {
+            return CultureInfo.CurrentUICulture.Name;
         }
 
         public static void openURL(string URL, OpenURLResult callback) { }
@@ -306,28 +361,53 @@ namespace WinPlugin {
 
         public static void enableOrientationChange() { }
 
-        public static void PreventScreenLock(bool prevent) { }
+        public static void AcquireWakeLock(bool prevent = true) { }
 
         /// <summary>
-        /// Always true, yet plugin_getStringPreferenceParameter ignores its default and returns an
-        /// empty string. Callers that check the key first and then read the value will see ""
-        /// rather than their default.
+        /// Preferences live in PreferencesFile (plain JSON text), which the host sets beside its
+        /// PlayerPrefs file; read when first used after the path is set, written on every change.
         /// </summary>
+        public static string PreferencesFile = "preferences.json";
+        static Dictionary<string, string> preferences;
+        static string preferencesLoadedFrom;
+
+        static Dictionary<string, string> Preferences() {
+            if (preferences == null || preferencesLoadedFrom != PreferencesFile) {
+                preferencesLoadedFrom = PreferencesFile;
+                preferences = File.Exists(PreferencesFile)
+                    ? System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(PreferencesFile))
+                    : new Dictionary<string, string>();
+            }
+            return preferences;
+        }
+
+        static void SavePreferences() {
+            File.WriteAllText(PreferencesFile, System.Text.Json.JsonSerializer.Serialize(preferences,
+                new System.Text.Json.JsonSerializerOptions { WriteIndented = true }));
+        }
+
         public static bool isPreferencesContainsKey(string key) {
-            return true;
+            return Preferences().ContainsKey(key);
         }
 
-        public static string plugin_getStringPreferenceParameter(string keyName, string defaultValue) {
-            return string.Empty;
+        public static string GetStringFromPreferences(string keyName, string defaultValue) {
+            string value;
+            return Preferences().TryGetValue(keyName, out value) ? value : defaultValue;
         }
 
-        public static void plugin_setStringPreferenceParameter(string keyName, string newValue) {
+        public static void SetStringToPreferences(string keyName, string newValue) {
+            Preferences()[keyName] = newValue;
+            SavePreferences();
         }
 
-        public static void plugin_removeStringParameter(string keyName) {
+        public static void RemoveStringFromPreferences(string keyName) {
+            Preferences().Remove(keyName);
+            SavePreferences();
         }
 
         public static void plugin_clearStringParameters() {
+            Preferences().Clear();
+            SavePreferences();
         }
     }
 

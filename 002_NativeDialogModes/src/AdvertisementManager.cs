@@ -1,4 +1,5 @@
 using UnityEngine;
+using WinPlugin;
 
 /// <summary>
 /// Decides when to show Kiip or Unity Ads on the win screen and grants rewarded-video prizes.

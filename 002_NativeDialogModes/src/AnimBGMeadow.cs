@@ -356,7 +356,7 @@ public class AnimBGMeadow : AnimatedBG {
 			decor_worm.GetComponent<Animator>().enabled = false;
 			decor_worm.GetComponent<AnimBlinker>().UseAnimation("caterpillar_blink",true);
 			
-			decor_worm.GetChild(0).GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Themes/Meadow/Textures/2/caterpillar_2");	
+			decor_worm.GetChild(0).GetComponent<SpriteRenderer>().sprite = Resources.Load<UnityEngine.Sprite>("Themes/Meadow/Textures/2/caterpillar_2");	
 			decor_worm.GetChild(0).GetChild(0).localPosition = new Vector3(1.13f,-0.24f,-0.1f);
 		}
 		
@@ -1188,7 +1188,7 @@ public class AnimBGMeadow : AnimatedBG {
 			// Runs once: the worm switches sprite and hangs under the ladybug, so worm_height is
 			// remeasured in the new parent's scale.
 			if (! is_ladybug_hovering) {
-				decor_worm.GetChild(0).GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Themes/Meadow/Textures/2/caterpillar_1");	
+				decor_worm.GetChild(0).GetComponent<SpriteRenderer>().sprite = Resources.Load<UnityEngine.Sprite>("Themes/Meadow/Textures/2/caterpillar_1");	
 				decor_worm.GetChild(0).GetChild(0).localPosition = new Vector3(0.77f,-0.24f,-0.1f);
 				
 				// canOut is cleared because the worm now moves with the ladybug and must not slide

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Common.Managers;
 
 /// <summary>
 /// Животные для морского пейзажа
@@ -478,7 +477,7 @@ public class AnimBGSea : AnimatedBG {
 		// using it, so any real tap must land in world x below 500.
 		p_btouch = Vector2.one * 555f;
 		foreach (TouchInfo info in Control.touches) {
-			if (info.state == TouchState.Began) {
+			if (info.state == TouchState.Begin) {
 				p_btouch = MainCamera.mainCamera.ScreenToWorldPoint(info.screenPosition);
 
 				Vector2 mpos = p_btouch - (Vector2)MainCamera.mainCamera.transform.position;

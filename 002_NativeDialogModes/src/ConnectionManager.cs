@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using WinPlugin;
 
 /// <summary>
 /// Singleton connection layer that survives scene loads; a connected state is exactly clientToken
@@ -173,7 +174,7 @@ public class ConnectionManager : MonoBehaviour {
         }
         if (data.Contains ("map")) {
           GmMaster.current_map = Int32.Parse ((string)data ["map"]);
-          if (GmMaster.groom == GameRoom.simple && (Settings.AB_type == 11 && GmMaster.current_map == 0)) {
+          if (GmMaster.groom == GameRoom.map && (Settings.AB_type == 11 && GmMaster.current_map == 0)) {
             GmMaster.player_prize = 30;
           }
         }

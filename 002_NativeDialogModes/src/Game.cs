@@ -106,7 +106,7 @@ public class Game : GmMaster
 		if (playerA.type == PlayerType.AI) { SmileManager.SetColors (playerB.pl_color, playerA.pl_color); } 
 		else { SmileManager.SetColors (playerA.pl_color, playerB.pl_color); }
 		
-		GmMaster.state = GameState.readyToMove;
+		state = GameState.readyToMove;
 		isPaused = false;
 		
 		currentPlayer = playerA;
@@ -171,8 +171,8 @@ public class Game : GmMaster
 		bool ret = false;
 		if (x == 0 || y == 0) {
 			CleanBoard ();
-			GmMaster.state = GameState.waitNextRound;
-			if (round < 2) { isPaused = false; GmMaster.is_go_next_round = true; currentPlayer = playerA; } 
+			state = GameState.waitNextRound;
+			if (round < 2) { isPaused = false; is_go_next_round = true; currentPlayer = playerA; } 
 			else { isPaused = true; MakeWin();  ret = true; }
 		}
 		return ret;
@@ -212,7 +212,7 @@ public class Game : GmMaster
 	void Update () {
 		CheckState ();
 		// Waits for the board clear to finish before loading the next round's pieces.
-		if (GmMaster.is_go_next_round && !CheckManager.is_wait_clean) { GmMaster.is_go_next_round = false; round++; CheckManager.LoadDisposition(playerA, playerB, Generator.currentLevel); playerA.ResetBeatenChess(); playerB.ResetBeatenChess(); NextRound(); }
+		if (is_go_next_round && !CheckManager.is_wait_clean) { is_go_next_round = false; round++; CheckManager.LoadDisposition(playerA, playerB, Generator.currentLevel); playerA.ResetBeatenChess(); playerB.ResetBeatenChess(); NextRound(); }
 	}
 	
 	void OnDestroy () {

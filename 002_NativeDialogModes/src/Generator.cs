@@ -181,7 +181,7 @@ public class Generator
 
         // An AI-versus-human pair is swapped so the human always plays side A and gets the p1
         // positions.
-        if (playerA != null && playerB != null && playerA.type == PlayerType.AI && playerB.type == PlayerType.Human)
+        if (playerA != null && playerB != null && playerA.type == PlayerType.AI && playerB.type == PlayerType.player)
         {
             PlayerInfo bufferPlayer = playerB;
             playerB = playerA;

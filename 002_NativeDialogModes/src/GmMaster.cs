@@ -259,8 +259,8 @@ public class GmMaster : MonoBehaviour
         bool bIsNetGame = (ins is NetGame || (Cyborg.Alive() && Cyborg.is_net_affection));
         // pWinner is always the user's side and pLoser the other side, whatever the score; the
         // names do not mean who actually won.
-        PlayerInfo pWinner = playerA.type==PlayerType.user ? playerA : playerB;
-        PlayerInfo pLoser = playerA.type==PlayerType.user ? playerB : playerA;
+        PlayerInfo pWinner = playerA.type==PlayerType.player ? playerA : playerB;
+        PlayerInfo pLoser = playerA.type==PlayerType.player ? playerB : playerA;
         resultInf.playerA = pWinner;
         resultInf.playerB = pLoser;
         resultInf.playerA_total = pWinner.AllPoints;
@@ -461,12 +461,12 @@ public class GmMaster : MonoBehaviour
         // the user.
         if (round == 1)
         {
-            if (playerA.type != PlayerType.user)
+            if (playerA.type != PlayerType.player)
             {
                 if (!playerA.scheme.name.Equals("non"))
                     TextEffect.Play(playerA.Name, Localization.GetString("_USE_SCHEME").Replace("#", playerA.scheme.local_sname), playerA.pl_color, true);
             }
-            else if (playerB.type != PlayerType.user)
+            else if (playerB.type != PlayerType.player)
             {
                 if (!playerB.scheme.name.Equals("non"))
                     TextEffect.Play(playerB.Name, Localization.GetString("_USE_SCHEME").Replace("#", playerB.scheme.local_sname), playerB.pl_color, true);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Globalization;
 using UnityEngine;
+using WinPlugin;
 
 public class InterfaceBuyLife : Interface {
 	const float map_size = 1.2f;
@@ -304,20 +305,20 @@ public class InterfaceBuyLife : Interface {
 			lb_price[k].SetAnchor(TextAnchor.MiddleRight);
 			lb_price[k].SetColor(Settings.buttonColor);
  
-			Sprite sp_hole = Sprite.Create(map[k].transform, Vector2.one * 0.71000004f, mat_map_un, "sp_hole");
+			sp_hole = Sprite.Create(map[k].transform, Vector2.one * 0.71000004f, mat_map_un, "sp_hole");
 			
 			if(Catalogs.Purchases.name[k].Contains("matches")) {
-				Sprite sp_ring = Sprite.Create(map[k].transform, Vector2.one * sz_map_ltl, Resources.Load("Materials/checker") as Material, "sp_ring");
+				sp_ring = Sprite.Create(map[k].transform, Vector2.one * sz_map_ltl, Resources.Load("Materials/checker") as Material, "sp_ring");
 				sp_ring.transform.localPosition = new Vector3(0, 0, 0);
 
-				Sprite sp_icon = Sprite.Create(map[k].transform, sz_map_ltl * 0.6f * Vector3.one, Resources.Load<Material>("Materials/match_heart"), "sp_icon");
+				sp_icon = Sprite.Create(map[k].transform, sz_map_ltl * 0.6f * Vector3.one, Resources.Load<Material>("Materials/match_heart"), "sp_icon");
 				sp_icon.transform.localPosition = new Vector3(0, -0.04f, -0.1f);
 				sp_hole.transform.localPosition = new Vector3(0, 0, -0.1f);
 			} else if(Catalogs.Purchases.name[k].Contains("checkers")) {
-				Sprite sp_ring = Sprite.Create(map[k].transform, 0.71000004f * Vector3.one, Resources.Load("Materials/chipRing") as Material, "sp_ring");
+				sp_ring = Sprite.Create(map[k].transform, 0.71000004f * Vector3.one, Resources.Load("Materials/chipRing") as Material, "sp_ring");
 				sp_ring.transform.localPosition = new Vector3(0, 0, 0);
 				
-				Sprite sp_icon = Sprite.Create(map[k].transform, (0.71000004f / 1.8f) * Vector3.one, Resources.Load<Material>("Materials/chipStar"), "sp_icon");
+				sp_icon = Sprite.Create(map[k].transform, (0.71000004f / 1.8f) * Vector3.one, Resources.Load<Material>("Materials/chipStar"), "sp_icon");
 				sp_icon.transform.localPosition = new Vector3(0, 0.01633f, -0.1f);
 				sp_hole.transform.localPosition = new Vector3(0, 0, 0.1f);
 			}

@@ -284,7 +284,7 @@ public class InterfaceFriends : Interface
 									foreach (string _ruid in _req_uids)
 									{
 										if (_ruid.Length > 0)
-											MatchRequest.Make(_ruid, GmMaster.player_bid);
+											MatchRequest.Make(_ruid, GmMaster.player_bid, true);
 									}
 								}
 								else
@@ -314,7 +314,7 @@ public class InterfaceFriends : Interface
 							ServerOperations.SendPushNotification(p_ids, Settings.Name, "Go to DotsOut, man!", string.Empty, delegate(string jsonString)	{
 								// Only the first uid gets the local match request, and only after
 								// the push call returns.
-								MatchRequest _new_rqs = MatchRequest.Make(_selected.uids[0].uid, GmMaster.player_bid);
+								MatchRequest _new_rqs = MatchRequest.Make(_selected.uids[0].uid, GmMaster.player_bid, true);
 								_selected.SetMatch(_new_rqs);
 								_selected.fmessage = FriendEntry.FriendMessage.RequestSended;
 								_selected.UpdateGUIStatus();

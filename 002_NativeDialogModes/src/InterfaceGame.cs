@@ -183,7 +183,7 @@ public class InterfaceGame : Interface
             Label cl_win = Label.Create(transform, new Vector3(4.2f, 7f, 0f), "win", 0.14f, "label");
             ButtonCollider.AddToObject(cl_win.gameObject, 1.6f, delegate{
                 PlayerInfo player = GmMaster.ins.currentPlayer;
-                if(player.type == PlayerType.local && GmMaster.State == GameState.readyToMove)
+                if(player.type == PlayerType.player && GmMaster.State == GameState.readyToMove)
                 {
                     foreach(Checker ch in CheckManager.checkers)
                     {
@@ -197,7 +197,7 @@ public class InterfaceGame : Interface
             Label cl_drawn = Label.Create(transform, new Vector3(2.2f, 7f, 0f), "drawn", 0.14f, "label");
             ButtonCollider.AddToObject(cl_drawn.gameObject, 1.6f, delegate{
                 PlayerInfo player = GmMaster.ins.currentPlayer;
-                if(player.type == PlayerType.local && GmMaster.State == GameState.readyToMove)
+                if(player.type == PlayerType.player && GmMaster.State == GameState.readyToMove)
                 {
                     foreach(Checker ch in CheckManager.checkers)
                     {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using WinPlugin;
 
 public class InterfaceMapLine : Interface
 {
@@ -638,7 +639,7 @@ public class InterfaceMapLine : Interface
 
         int mlast = Generator.cnt_maps_walls - 1;
         // An empty generator still gets a scroll with one step, since mlast is floored at 0 here.
-        scroll = Scrolll.create(sp_wline.transform, mlast < 0 ? 0 : mlast);
+        scroll = Scrolll.create(sp_wline.transform, mlast < 0 ? 0 : mlast, mlast);
         scroll.snap_steps = mlast;
         scroll.transform.localPosition = new Vector3(0f, 0f, 0f);
         scroll.exc_top = 0.3f;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Extensions;
 
 public class InterfaceRegFB : Interface
 {

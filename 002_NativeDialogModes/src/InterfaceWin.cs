@@ -387,7 +387,7 @@ public class InterfaceWin : Interface
             Invoke("ShowResult3", 5.5f);
         }
 
-        if (GmMaster.groom == GmMobile.Match3x3)
+        if (GmMaster.groom == GameRoom.map)
         {
             if (winState == WinState.winGame)
             {

@@ -3,6 +3,7 @@ using UnityEngine;
 using System.Collections;
 
 using System.Collections.Generic;
+using WinPlugin;
 
 #if UNITY_ANDROID
 using Facebook;

@@ -35,10 +35,10 @@ public class MatchRequest
         string[] jsonParts = data.Split(new char[] { ';' });
         // The uid is taken from position 1; nick and bet are looked up by key.
         string data_uid = jsonParts[1];
-        string data_name = logic.Logic.jval4key(jsonParts, "nick", 2);
+        string data_name = Logic.jval4key(jsonParts, "nick", 2);
         int data_bet = 1;
         // If the bet fails to parse, TryParse sets it to 0, not the default 1.
-        int.TryParse(logic.Logic.jval4key(jsonParts, "bet", 2), out data_bet);
+        int.TryParse(Logic.jval4key(jsonParts, "bet", 2), out data_bet);
         Debug.Log("_nick: " + data_name + " uid:" + data_uid + "; _bet: " + data_bet);
         MatchRequest newMatchRequest = MatchRequest.Make(data_uid, data_bet, false);
         newMatchRequest.f_name = data_name;

@@ -213,7 +213,7 @@ public class NetGame : GmMaster
         {
             Debug.Log("Abort by self;  state:" + instance.state );
             // Leaving between rounds or before the game starts does not count as an abort.
-            if (instance.state == GameState.unavailable || instance.state == GameState.waitNextRound )
+            if (instance.state == GameState.none || instance.state == GameState.waitNextRound )
                 return;
 
             if (!(ins is NetGame)) // for unavailable button firstplay
@@ -506,7 +506,7 @@ public class NetGame : GmMaster
 		Debug.Log ( "MakeWin, map: " + current_map + ", opponent: " + current_opponent );
         CleanBoard();
 		Interface.toLeft = true;
-		var _win = FinishGame( "online_win_game" );
+		var _win = FinishGame( "online_win_game", true );
 		_win.time = -2.6f;
 
 		if ( tournament_id > -1 )

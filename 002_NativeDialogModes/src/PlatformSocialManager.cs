@@ -2,6 +2,8 @@ using System;
 using System.Text;
 
 using UnityEngine;
+using WinPlugin;
+using Social = UnityEngine.Social;
 
 
 public class PlatformSocialManager: MonoBehaviour

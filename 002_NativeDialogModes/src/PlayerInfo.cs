@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Globalization;
 
-public delegate void playerTouchDelegate ( ref bool is_handle, ref TouchState h_state, ref Vector2 h_pos );
 
 /// <summary>
 /// Player stores info about points, name, color and type of player for PvP

@@ -176,7 +176,7 @@ PreordainedFriends:MonoBehaviour
 				sp_blink.visible = false;
 				sp_back.transform.localScale = Vector3.one;
 			}
-			if (fmsg == FriendEntry.FriendMessage.NoMessage) {
+			if (fmsg == FriendEntry.FriendMessage.None) {
 				lb_status.visible = false;
 				tm_bump = 0.01f;
 			} else {

@@ -162,7 +162,7 @@ public class SeaBubbles : MonoBehaviour
 		}
 
 		foreach (TouchInfo touch in Control.touches)
-		if (touch.state == TouchState.Pressed)
+		if (touch.state == TouchState.Touch)
 		{
 			Vector2 tp = MainCamera.mainCamera.ScreenToWorldPoint(touch.screenPosition) - MainCamera.mainCamera.transform.position;
 			tp = new Vector2(tp.x / AnimatedBG.cam_x, tp.y / AnimatedBG.cam_y);

@@ -182,7 +182,7 @@ public class SeaFishCrowd : MonoBehaviour
 
         foreach (TouchInfo ti in Control.touches)
         {
-            if (ti.state == TouchPhase.Began)
+            if (ti.state == TouchState.Begin)
             {
                 Vector2 pos = MainCamera.mainCamera.ScreenToWorldPoint (ti.screenPosition);
                 foreach (FishElemental fde in fishlist)

@@ -1,4 +1,5 @@
 using UnityEngine;
+using WinPlugin;
 
 public class ServerNotResponds : MonoBehaviour 
 {

@@ -279,7 +279,7 @@ public class TouchController : MonoBehaviour
 		
 		if (isActive)
 		{
-			if (state == TouchState.Start && TryToHit(touchPoint)) 
+			if (state == TouchState.Begin && TryToHit(touchPoint)) 
 			{
 				tm_hang = 0f;
 				h0_pos = touchPoint;

@@ -45,6 +45,11 @@ public class UniversalKeyboard : MonoBehaviour
 		}
 	}
 
+	public bool active
+	{
+		set { screenKeyboard.active = value; }
+	}
+
 	void Update ()
 	{
 	

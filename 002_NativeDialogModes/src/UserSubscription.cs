@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Globalization;
+using WinPlugin;
 
 /// <summary>
 /// Static helpers that talk to the game server about subscriptions and server time; coroutines run

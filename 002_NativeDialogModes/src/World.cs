@@ -210,7 +210,7 @@ public class World : MonoBehaviour
                 }
 
                 NetGame.AbortGameBySelf();
-                FriendEntry.tryFinishUpdateFList();
+                FriendEntry.tryFinishUpdateFList(false);
                 Generator.is_maps_arranged = false;
             }
             );

@@ -1,0 +1,9 @@
+// Stand-in for the maker's plugin system (PluginParameters): the build's settings, fixed to the Windows Store
+// build (DESIGN.md "The start"), not a debug build. Not the maker's code; written from the callers.
+public class PluginParameters
+{
+    public static PluginParameters pluginParameters = new PluginParameters();
+
+    public PluginConstants.StoreNames usedStoreName = PluginConstants.StoreNames.WindowsStore;
+    public bool isDebugBuild = false;
+}
