@@ -19,16 +19,11 @@ public class MapsTests
 		yield return new object[] { "1-1", 12 };
 	}
 
-	static void EnsureMapTable()
-	{
-		// World.Awake may have built the table already; Generator.initiate appends, so it runs once.
-		if (Generator.cnt_maps == 0) Generator.initiate();
-	}
-
 	[Fact]
 	public void MapTableHoldsEveryLayout()
 	{
-		EnsureMapTable();
+		if (Isolated.Enter(this)) return;
+		Generator.initiate();
 		HashSet<string> layouts = new HashSet<string>();
 		foreach (object[] m in Maps())
 		{
@@ -47,20 +42,33 @@ public class MapsTests
 		return key;
 	}
 
-	[Theory]
-	[MemberData(nameof(Maps))]
-	public void LoadedMapPlacesBothSides(string name, int pieces)
+	[Fact]
+	public void LoadedMapsPlaceBothSides()
 	{
+		if (Isolated.Enter(this)) return;
 		Host.Reset();
-		EnsureMapTable();
-		Transform parent = new GameObject("Game").transform;
+		Generator.initiate();
+		GmMaster.ins = new GameObject("Game").AddComponent<GmMaster>();
+		foreach (object[] m in Maps())
+		{
+			LoadMap((string)m[0], (int)m[1]);
+		}
+	}
+
+	/// <summary>
+	/// Loads the map as Game.RestartGame does (CheckManager.LoadDisposition with the map's index,
+	/// under the session GmMaster.ins) and checks the pieces of each side.
+	/// </summary>
+	static void LoadMap(string name, int pieces)
+	{
 		// As in Game.RestartWithNetCyborg when the bot starts: the AI is passed as player A, and
 		// Generator.LoadDisposition gives the human side A (the bottom) all the same.
 		PlayerInfo human = new PlayerInfo(Color.red, "Player 1", PlayerType.player, -1);
 		PlayerInfo bot = new PlayerInfo(Color.blue, "Bot", PlayerType.AI, -1);
 
 		Generator.currentLevel = Generator.map(name).v_idx;
-		Checker[] checkers = Generator.LoadDisposition(parent, bot, human, Generator.currentLevel);
+		CheckManager.LoadDisposition(bot, human, Generator.currentLevel);
+		Checker[] checkers = CheckManager.checkers;
 
 		List<Vector3> a = new List<Vector3>(), b = new List<Vector3>();
 		foreach (Checker c in checkers)
