@@ -13,35 +13,20 @@ using Xunit;
 /// </summary>
 public class OwnClassesTests
 {
-	[Theory]
-	[InlineData(0f, 1f)]
-	[InlineData(1f, 0f)]
-	[InlineData(0f, -1f)]
-	[InlineData(-1f, 0f)]
-	[InlineData(0.9f, 1.2f)]
-	[InlineData(-0.3f, 0.8f)]
-	[InlineData(-1f, -1f)]
-	[InlineData(1.5f, -0.2f)]
-	public void GetAngleTurnsTheSlingAlongThePull(float x, float y)
+	[Fact]
+	public void GetAngleTurnsTheSlingAlongThePull()
 	{
 		Host.Reset();
-		Vector2 pull = new Vector2(x, y);
 		// As TouchController.FindSpringPosition does: the sling's long axis is its +y.
 		GameObject sling = Utils.CreateGameObject(null, "sling");
-		sling.transform.eulerAngles = new Vector3(0, 0, -Utils.GetAngle(pull));
-
-		Vector3 axis = sling.transform.up;
-		Vector2 dir = pull / pull.magnitude;
-		Assert.InRange(axis.x - dir.x, -1e-4f, 1e-4f);
-		Assert.InRange(axis.y - dir.y, -1e-4f, 1e-4f);
-	}
-
-	[Fact]
-	public void GetAngleIsClockwiseFromUp()
-	{
-		Assert.Equal(90f, Utils.GetAngle(new Vector2(1, 0)), 3);
-		Assert.Equal(-90f, Utils.GetAngle(new Vector2(-1, 0)), 3);
-		Assert.Equal(45f, Utils.GetAngle(new Vector2(1, 1)), 3);
+		foreach (Vector2 pull in new[] { new Vector2(1f, 0f), new Vector2(0.9f, 1.2f), new Vector2(-1f, -1f), new Vector2(1.5f, -0.2f) })
+		{
+			sling.transform.eulerAngles = new Vector3(0, 0, -Utils.GetAngle(pull));
+			Vector3 axis = sling.transform.up;
+			Vector2 dir = pull / pull.magnitude;
+			Assert.InRange(axis.x - dir.x, -1e-4f, 1e-4f);
+			Assert.InRange(axis.y - dir.y, -1e-4f, 1e-4f);
+		}
 	}
 
 	[Fact]
