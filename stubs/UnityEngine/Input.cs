@@ -76,7 +76,7 @@ namespace UnityEngine
                         {
                             pressed.Add(e.key);
                             if (e.key == KeyCode.Return || e.key == KeyCode.KeypadEnter) { typed += "\n"; TouchScreenKeyboard.Finish(); }
-                            if (e.key == KeyCode.Backspace) typed += "\b";
+                            if (e.key == KeyCode.Backspace) { typed += "\b"; TouchScreenKeyboard.Feed("\b"); }
                         }
                         else if (!e.down && held.Remove(e.key)) released.Add(e.key);
                         break;

@@ -1,4 +1,4 @@
-// Part of the Unity engine stand-in: TouchScreenKeyboard, fed by Host.TypeText and the Return key.
+// Part of the Unity engine stand-in: TouchScreenKeyboard, fed by Host.TypeText and the Return and Backspace keys.
 namespace UnityEngine
 {
     /// <summary>
