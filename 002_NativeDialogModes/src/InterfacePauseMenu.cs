@@ -98,6 +98,7 @@ public class InterfacePauseMenu : Interface
 				// handed back via SetPlayer.
 				InterfaceGame gm = Create<InterfaceGame>(true);
 				gm.SetPlayer(playerA, playerB, playerATimer, playerBTimer);
+				if (playerB.is_updown) gm.SetUpSideDown();
 			}
 			anim_finished = null;
 			animate = null;
