@@ -40,6 +40,7 @@ public class Sprite : MonoBehaviour
 	public static Sprite Create(Transform parent, Vector3 localPos, Vector2 size, Material material, string name = "sprite")
 	{
 		Sprite sp = Utils.Create<Sprite>(parent, localPos, name);
+		if (sp.meshRenderer == null) sp.Awake(); // under an inactive parent Unity defers Awake
 		sp.meshRenderer.material = material;
 		sp.SetScale(size);
 		return sp;

@@ -197,6 +197,8 @@ namespace GameServerStandIn
                     sb.Append(":_mt_subs:").Append(left >= 0 ? p.SubscrId : 0).Append(":_mt_subd:").Append(Math.Max(0, left));
                 }
                 if (p.FbId.Length > 1) sb.Append(":_fbid:").Append(p.FbId);
+                // _fbreg 0 until the player has linked a Facebook id: the client then pays FBLoginPrize at its first sign-in.
+                sb.Append(":_fbreg:").Append(p.FbId.Length > 1 ? "1" : "0");
             }
             sb.Append(":_mt_rt:").Append(MatchesRestoreLeft(p));
             string schemes;
