@@ -109,6 +109,7 @@ public static class Program
 					KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), a[1], true);
 					Host.KeyDown(key); Wait(0.05); Host.KeyUp(key); Wait(0.05);
 					break;
+				case "scroll": Host.Scroll(float.Parse(a[1], CultureInfo.InvariantCulture)); Wait(0.05); break;
 				case "text": Host.TypeText(line.Length > 5 ? line.Substring(5) : ""); Wait(0.05); break;
 				case "wait": Wait(double.Parse(a[1], CultureInfo.InvariantCulture)); break;
 				case "screen": Console.Write(Screenshot.Describe()); break;

@@ -19,6 +19,7 @@ public static class Screenshot
 			TextMesh text = label.GetComponent<TextMesh>();
 			if (text == null || !label.gameObject.activeInHierarchy || label.renderer == null || !label.renderer.enabled || string.IsNullOrEmpty(text.text)) continue;
 			Vector2 p = CameraOf(label.gameObject).WorldToScreenPoint(label.transform.position);
+			if (!OnScreen(p)) continue;
 			lines.Add(new KeyValuePair<Vector2, string>(p, "label \"" + text.text.Replace("\n", "\\n") + "\" at " + P(p)));
 		}
 		foreach (ButtonCollider button in Object.FindObjectsOfType<ButtonCollider>())
@@ -41,6 +42,11 @@ public static class Screenshot
 		sb.AppendLine("screen " + (Interface.currentInterface != null ? Interface.currentInterface.GetType().Name : "none"));
 		foreach (var l in lines.OrderByDescending(l => Mathf.Round(l.Key.y)).ThenBy(l => l.Key.x)) sb.AppendLine("  " + l.Value);
 		return sb.ToString();
+	}
+
+	static bool OnScreen(Vector2 p)
+	{
+		return p.x >= 0 && p.y >= 0 && p.x <= Screen.width && p.y <= Screen.height;
 	}
 
 	static Camera CameraOf(GameObject go)

@@ -493,12 +493,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void Broadcast(string message, object value)
-        {
-            foreach (MonoBehaviour b in behaviours.ToArray())
-                if (Runnable(b)) CallMessage(b, message, value);
-        }
-
         internal static void Reset()
         {
             destroys.Clear();

@@ -59,9 +59,6 @@ namespace UnityEngine
         public static void TypeText(string s) => Input.Enqueue(new Input.Event { kind = 3, text = s });
         public static void Scroll(float delta) => Input.Enqueue(new Input.Event { kind = 4, scroll = delta });
 
-        /// <summary>Sends OnApplicationPause(paused) to every active script, as a phone does on leaving the app.</summary>
-        public static void ApplicationPause(bool paused) => Engine.Broadcast("OnApplicationPause", paused);
-
         /// <summary>Destroys every object and clears time, input, invokes, coroutines, scenes, caches and
         /// physics, so a test can start a fresh game in the same process. PrefsPath is kept and re-read.</summary>
         public static void Reset()
