@@ -319,8 +319,8 @@ public class NetGame : GmMaster
 
             instance.playerA.ResetBeatenChess();
             instance.playerB.ResetBeatenChess();
-            Interface.UpdateInterface();
             instance.round++;
+            Interface.UpdateInterface();
             if (round > 2)
                 round = 2;
             if (round == 1)
