@@ -6,8 +6,9 @@ using UnityEngine;
 
 /// <summary>
 /// What is on screen, as text (there is no renderer): the current screen, each visible label's text,
-/// each active button's screen rectangle and each checker on the board, top to bottom. Screen
-/// coordinates are pixels from the bottom-left corner, as Input.mousePosition has them.
+/// each active button's screen rectangle, each checker on the board and each piece of the theme's animated
+/// background (with its Animator state), top to bottom. Screen coordinates are pixels from the bottom-left
+/// corner, as Input.mousePosition has them.
 /// </summary>
 public static class Screenshot
 {
@@ -36,6 +37,19 @@ public static class Screenshot
 			if (!checker.gameObject.activeInHierarchy || checker.player == null) continue;
 			Vector2 p = MainCamera.mainCamera.WorldToScreenPoint(checker.transform.position);
 			lines.Add(new KeyValuePair<Vector2, string>(p, "checker of " + checker.player.Name + " at " + P(p)));
+		}
+		AnimatedBG bg = SchemsManager.ins != null ? SchemsManager.ins.bg_object : null;
+		if (bg != null && bg.gameObject.activeInHierarchy)
+		{
+			foreach (Transform piece in bg.transform)
+			{
+				if (!piece.gameObject.activeInHierarchy) continue;
+				Vector2 p = CameraOf(piece.gameObject).WorldToScreenPoint(piece.position);
+				if (p.x < 0 || p.y < 0 || p.x > Screen.width || p.y > Screen.height) continue;
+				Animator animator = piece.GetComponent<Animator>();
+				string state = animator != null ? Host.AnimatorState(animator) : null;
+				lines.Add(new KeyValuePair<Vector2, string>(p, "background " + piece.name.Replace("(Clone)", "") + " at " + P(p) + (state != null ? " (" + state + ")" : "")));
+			}
 		}
 		var sb = new StringBuilder();
 		sb.AppendLine("screen " + (Interface.currentInterface != null ? Interface.currentInterface.GetType().Name : "none"));

@@ -20,9 +20,11 @@ public sealed class GameHarness : IDisposable
 
 	public string PrefsPath { get { return Path.Combine(Dir, "player.prefs"); } }
 
-	/// <summary>seenTutorial saves NeedShowTraining false first, as a player who has played the tutorial has it.</summary>
-	public GameHarness(bool withServer = true, bool seenTutorial = true, GameServer server = null)
+	/// <summary>seenTutorial saves NeedShowTraining false first, as a player who has played the tutorial has it.
+	/// dir: start on the files already in this folder (PlayerPrefs written before start, or a restart).</summary>
+	public GameHarness(bool withServer = true, bool seenTutorial = true, GameServer server = null, string dir = null)
 	{
+		if (dir != null) Dir = dir;
 		Directory.CreateDirectory(Dir);
 		Server = server;
 		if (Server == null && withServer)

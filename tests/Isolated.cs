@@ -38,4 +38,20 @@ public static class Isolated
 		}
 		return true;
 	}
+
+	/// <summary>Runs the test's method (public or not, no arguments) in another fresh copy of the program, also
+	/// from inside a copy: a restart of the program. Data goes across through AppContext.SetData.</summary>
+	public static void Restart(object test, string method)
+	{
+		Assembly tests = new Copy().LoadFromAssemblyPath(typeof(Isolated).Assembly.Location);
+		Type type = tests.GetType(test.GetType().FullName);
+		try
+		{
+			type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(Activator.CreateInstance(type), null);
+		}
+		catch (TargetInvocationException e)
+		{
+			ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+		}
+	}
 }

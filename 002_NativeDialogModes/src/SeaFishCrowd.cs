@@ -52,6 +52,7 @@ public class SeaFishCrowd : MonoBehaviour
         {
             fishlist [i] = null;
         }
+        FishElemental.cnt_active = 0;
     }
 
     void Awake ()
@@ -337,8 +338,8 @@ public class SeaFishCrowd : MonoBehaviour
         public Vector2 run_dir;
 
         /// <summary>
-        /// Shared count of active fish across all crowds. Activate and Disactivate must stay paired
-        /// or the spawn cap drifts.
+        /// Shared count of active fish across all crowds. Fish still swimming when their crowd is
+        /// destroyed are never Disactivated, so Dissolve sets the count back to 0 with the pool.
         /// </summary>
         public static int cnt_active = 0;
 

@@ -625,8 +625,8 @@ public class Settings
     }
 	
 	/// <summary>
-	/// An empty argument reuses a list deferred earlier; if the schemes manager is not built yet,
-	/// the list is kept until it is.
+	/// An empty argument reuses a list deferred earlier, and with none deferred leaves the saved list
+	/// alone; if the schemes manager is not built yet, the list is kept until it is.
 	/// </summary>
 	public static void openLoadedSchemes(string schemes = "") {
 		if (schemes == string.Empty && preloaded_opened_scheme_list.Length > 2)
@@ -643,7 +643,7 @@ public class Settings
 		    // Every scheme except "non" is locked first, so the given list replaces rather than
 		    // adds to the open set.
 		    foreach (SchemsManager.Scheme scheme in SchemsManager.schemes) { if (scheme.name != "non") scheme.is_available = false; }
-		    if (!schemes.Equals("None")) {
+		    if (!schemes.Equals("None") && schemes.Length > 0) {
 				PlayerPrefs.SetString("available_schemes", schemes);
 	            string[] arr = schemes.Split(';');
 	            for (int i = 0; i < arr.Length; i++)

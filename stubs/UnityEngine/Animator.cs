@@ -30,7 +30,7 @@ namespace UnityEngine
     {
         [SerializeField] internal List<AnimatorStateDef> states = new List<AnimatorStateDef>();
         public float speed = 1f;
-        string current;
+        internal string current;
         float normTime;
         readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();

@@ -59,6 +59,9 @@ namespace UnityEngine
         public static void TypeText(string s) => Input.Enqueue(new Input.Event { kind = 3, text = s });
         public static void Scroll(float delta) => Input.Enqueue(new Input.Event { kind = 4, scroll = delta });
 
+        /// <summary>The state an Animator is in (null without states), for a host that shows what is on screen.</summary>
+        public static string AnimatorState(Animator animator) => animator.current;
+
         /// <summary>Sends OnApplicationPause(paused) to every active script, as a phone does on leaving the app.</summary>
         public static void ApplicationPause(bool paused) => Engine.Broadcast("OnApplicationPause", paused);
 
