@@ -59,6 +59,9 @@ namespace UnityEngine
         public static void TypeText(string s) => Input.Enqueue(new Input.Event { kind = 3, text = s });
         public static void Scroll(float delta) => Input.Enqueue(new Input.Event { kind = 4, scroll = delta });
 
+        /// <summary>The state an Animator is in (null without states), for a host that shows what is on screen.</summary>
+        public static string AnimatorState(Animator animator) => animator.current;
+
         /// <summary>Destroys every object and clears time, input, invokes, coroutines, scenes, caches and
         /// physics, so a test can start a fresh game in the same process. PrefsPath is kept and re-read.</summary>
         public static void Reset()
