@@ -80,9 +80,20 @@ public class DecorTests
 	/// <summary>The screen comes, and the theme's background is built for it and shown.</summary>
 	static void AssertBackgroundOn(GameHarness game, int theme, string screen)
 	{
+		if (screen == "InterfaceMainMenu") PastTheSignInReminder(game);
 		Assert.True(game.Until(() => GameHarness.Current != null && GameHarness.Current.GetType().Name == screen, 10), screen + " not reached from " + GameHarness.Current);
 		Assert.True(game.Until(() => Background != null && Background.GetType() == Backgrounds[theme] && Background.anim_interface == GameHarness.Current
 			&& Background.gameObject.activeInHierarchy, 8), Names[theme] + " background on " + screen);
+	}
+
+	/// <summary>On a way back to the main menu while not signed in to Facebook the game shows its sign-in reminder
+	/// (InterfaceRegFB) every third time instead: the player taps its Back and the main menu comes.</summary>
+	static void PastTheSignInReminder(GameHarness game)
+	{
+		game.Until(() => GameHarness.Current is InterfaceMainMenu || GameHarness.Current is InterfaceRegFB, 10);
+		if (!(GameHarness.Current is InterfaceRegFB)) return;
+		game.Frames(1f);
+		TapWhenShown(game, "Back");
 	}
 
 	/// <summary>Does what leads to the screen; the screen comes with the theme's background.</summary>
@@ -194,7 +205,7 @@ public class DecorTests
 		{
 			var all = UnityEngine.Object.FindObjectsOfType<Checker>().Where(c => c.player != null && c.gameObject.activeInHierarchy && !c.finishAnimation).ToList();
 			Checker mine = all.FirstOrDefault(c => c.player == GmMaster.CurrentPlayer);
-			if (GameHarness.Current is InterfaceGame && mine != null && all.All(c => !c.isMoved))
+			if (GameHarness.Current is InterfaceGame && mine != null && GmMaster.State == GameState.readyToMove && all.All(c => !c.isMoved))
 			{
 				Vector2 away = mine.transform.position - mine.transform.parent.position;
 				game.Flick(mine, -away.normalized * 2f);
@@ -207,10 +218,17 @@ public class DecorTests
 	public void EachThemesBackgroundFollowsThePlayerThroughItsScreensWithoutAnError()
 	{
 		if (Isolated.Enter(this)) return;
-		// Enough for the three themes and not for a map game's 25 checkers afterwards.
-		using (var game = new GameHarness(dir: PlayerWith(10010)))
+		// With the Facebook sign-in's prize, enough for the three themes and not for a map game's 25 checkers afterwards.
+		using (var game = new GameHarness(dir: PlayerWith(9010)))
 		{
 			Assert.True(game.Until(() => GameHarness.Current is InterfaceMainMenu && ConnectionManager.IsConnected, 15));
+			game.Frames(1f);
+			// The friends screen signs in to Facebook first; the first sign-in pays its prize.
+			TapWhenShown(game, "Play with friends");
+			Assert.True(game.Until(() => GameHarness.Current is InterfaceFriends, 10), "Friends: " + GameHarness.Current);
+			Assert.Equal(10010, Settings.Lives);
+			Key(game, KeyCode.Escape);
+			Assert.True(game.Until(() => GameHarness.Current is InterfaceMainMenu, 10), "Main menu: " + GameHarness.Current);
 			game.Frames(1f);
 			OpenThemes(game);
 			for (int theme = 1; theme < Names.Length; theme++)
@@ -263,6 +281,29 @@ public class DecorTests
 		return piece != null && piece.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
 	}
 
+	/// <summary>Taps the piece within reach (world units of the main camera) of its middle, where no button of the
+	/// screen is: a button there would take the tap as well.</summary>
+	static void TapClearOfButtons(GameHarness game, Transform piece, float reach)
+	{
+		Camera cam = MainCamera.mainCamera;
+		var buttons = UnityEngine.Object.FindObjectsOfType<ButtonCollider>().Where(b => b.enabled && b.gameObject.activeInHierarchy && b.vcam != null)
+			.Select(b => new { a = (Vector2)b.vcam.WorldToScreenPoint(b.transform.TransformPoint(-b.size * 0.5f)), c = (Vector2)b.vcam.WorldToScreenPoint(b.transform.TransformPoint(b.size * 0.5f)) })
+			.Select(r => new { min = Vector2.Min(r.a, r.c), max = Vector2.Max(r.a, r.c) }).ToList();
+		foreach (float d in new[] { 0f, 0.5f, 0.8f })
+			foreach (Vector3 dir in new[] { new Vector3(0, -1, 0), new Vector3(0, 1, 0), new Vector3(-1, 0, 0), new Vector3(1, 0, 0) })
+			{
+				Vector3 at = piece.position + dir * d * reach;
+				Vector2 p = cam.WorldToScreenPoint(at);
+				if (p.x > 0 && p.y > 0 && p.x < Screen.width && p.y < Screen.height
+					&& !buttons.Any(r => p.x >= r.min.x && p.x <= r.max.x && p.y >= r.min.y && p.y <= r.max.y))
+				{
+					game.TapAt(at, false);
+					return;
+				}
+			}
+		throw new InvalidOperationException(piece.name + " is under buttons");
+	}
+
 	[Fact]
 	public void SeaCreaturesReactToATapWhereTheCodeSays()
 	{
@@ -279,12 +320,12 @@ public class DecorTests
 			game.Frames(1f);
 			Assert.True(Piece("Crab") == null || cam.WorldToScreenPoint(Piece("Crab").position).x < x0 - 100);
 
-			// Settings: the shell is the music switch.
+			// Settings: the shell is the music switch (a tap within 1.2 of it; its middle is on the Tutorial's button).
 			Assert.True(game.TapObject("button_Settings"));
 			AssertBackgroundOn(game, 2, "InterfaceSettings");
 			game.Frames(1.5f);
 			Assert.True(Settings.MusicEnabled);
-			game.TapAt(Piece("Shell_sound").position, false);
+			TapClearOfButtons(game, Piece("Shell_sound"), 1.2f);
 			Assert.False(Settings.MusicEnabled);
 			Assert.True(game.Until(() => PieceIn("Shell_sound", "body_off_life"), 3));
 			Assert.NotNull(GameHarness.LabelOf("Off"));
@@ -313,8 +354,7 @@ public class DecorTests
 				game.Frames(1f);
 				TapWhenShown(game, "Play online");
 				AssertBackgroundOn(game, 2, "InterfaceMapLine");
-				game.Frames(15f);
-				Assert.True(UnityEngine.Object.FindObjectsOfType<SeaFishCrowd.FishElemental>().Count(f => f.is_active) > 10, "fish on visit " + visit);
+				Assert.True(game.Until(() => UnityEngine.Object.FindObjectsOfType<SeaFishCrowd.FishElemental>().Count(f => f.is_active) > 10, 15), "fish on visit " + visit);
 				Key(game, KeyCode.Escape);
 				AssertBackgroundOn(game, 2, "InterfaceMainMenu");
 			}
