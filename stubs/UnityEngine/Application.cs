@@ -63,12 +63,11 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        /// <summary>Host.DeviceId, or a SHA-1 of the PlayerPrefs path, so clients with different prefs files differ.</summary>
+        /// <summary>A SHA-1 of the PlayerPrefs path, so clients with different prefs files differ.</summary>
         public static string deviceUniqueIdentifier
         {
             get
             {
-                if (!string.IsNullOrEmpty(Host.DeviceId)) return Host.DeviceId;
                 string seed = Host.PrefsPath == null ? "no-prefs" : Path.GetFullPath(Host.PrefsPath);
                 byte[] hash = SHA1.HashData(Encoding.UTF8.GetBytes(seed));
                 return Convert.ToHexString(hash).ToLowerInvariant();

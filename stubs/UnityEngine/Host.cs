@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         static string resourcesRoot = "Resources";
         static string prefsPath;
-        static string deviceId;
 
         /// <summary>Folder that Resources.Load reads.</summary>
         public static string ResourcesRoot
@@ -23,9 +22,6 @@ namespace UnityEngine
             get => prefsPath;
             set { prefsPath = value; PlayerPrefs.Reload(); }
         }
-
-        /// <summary>SystemInfo.deviceUniqueIdentifier; when not set it is derived from PrefsPath.</summary>
-        public static string DeviceId { get => deviceId; set => deviceId = value; }
 
         /// <summary>Time the engine has run (Time.time).</summary>
         public static float Time => Engine.time;
