@@ -9,9 +9,9 @@ using UnityEngine;
 /// to load give the placeholder face (Resources "Textures/anonimus"); a failed URL is not tried
 /// again. Requests for a URL that is still loading wait for that same download.
 /// Downloads run as coroutines on the plugin host object (BaseComponentClass), which lives for the
-/// whole run; without it the cache makes a host object of its own.
+/// whole run.
 /// </summary>
-public class TextureCache : MonoBehaviour
+public static class TextureCache
 {
 	/// <summary>
 	/// _num is the number the caller passed to AsyncLoad, handed back unchanged so one callback can
@@ -35,7 +35,6 @@ public class TextureCache : MonoBehaviour
 
 	static Dictionary<string, Texture2D> cache = new Dictionary<string, Texture2D>();
 	static Dictionary<string, Loading> loading = new Dictionary<string, Loading>();
-	static TextureCache own_host;
 
 	/// <summary>
 	/// _use_cache false downloads the picture again even if it is in the cache.
@@ -68,7 +67,7 @@ public class TextureCache : MonoBehaviour
 		}
 
 		ld = new Loading();
-		ld.host = Host();
+		ld.host = BaseComponentClass.instanceForCoroutine;
 		ld.requests.Add(rq);
 		loading[_url] = ld;
 		ld.host.StartCoroutine(Download(_url, ld));
@@ -77,20 +76,6 @@ public class TextureCache : MonoBehaviour
 	static Texture2D Placeholder()
 	{
 		return Resources.Load(PLACEHOLDER) as Texture2D;
-	}
-
-	static MonoBehaviour Host()
-	{
-		if (BaseComponentClass.instanceForCoroutine != null)
-		{
-			return BaseComponentClass.instanceForCoroutine;
-		}
-		if (own_host == null)
-		{
-			own_host = Utils.Create<TextureCache>(null, "TextureCache");
-			DontDestroyOnLoad(own_host.gameObject);
-		}
-		return own_host;
 	}
 
 	static IEnumerator Download(string _url, Loading _ld)
