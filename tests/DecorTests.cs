@@ -34,14 +34,6 @@ public class DecorTests
 		game.Tap(label);
 	}
 
-	static void Key(GameHarness game, KeyCode key)
-	{
-		Host.KeyDown(key);
-		game.Frames(0.1f);
-		Host.KeyUp(key);
-		game.Frames(0.3f);
-	}
-
 	static bool Under(Transform t, Transform ancestor)
 	{
 		for (; t != null; t = t.parent) if (t == ancestor) return true;
@@ -193,7 +185,7 @@ public class DecorTests
 			Assert.Equal("non", SchemsManager.user_scheme_name);
 			Assert.DoesNotContain("meadow", PlayerPrefs.GetString("available_schemes", "None"));
 
-			Key(game, KeyCode.Escape);
+			game.Key(KeyCode.Escape);
 			Assert.True(game.Until(() => GameHarness.Current is InterfaceDecorLine, 5));
 		}
 	}
@@ -227,7 +219,7 @@ public class DecorTests
 			TapWhenShown(game, "Play with friends");
 			Assert.True(game.Until(() => GameHarness.Current is InterfaceFriends, 10), "Friends: " + GameHarness.Current);
 			Assert.Equal(10010, Settings.Lives);
-			Key(game, KeyCode.Escape);
+			game.Key(KeyCode.Escape);
 			Assert.True(game.Until(() => GameHarness.Current is InterfaceMainMenu, 10), "Main menu: " + GameHarness.Current);
 			game.Frames(1f);
 			OpenThemes(game);
@@ -245,22 +237,22 @@ public class DecorTests
 				if (GameHarness.LabelOf("Select") != null) game.Tap("Select");
 				Assert.Equal(Names[theme], SchemsManager.user_scheme_name);
 				Visit(game, theme, "InterfaceDecorLine", () => { });
-				Visit(game, theme, "InterfaceMainMenu", () => Key(game, KeyCode.Escape));
+				Visit(game, theme, "InterfaceMainMenu", () => game.Key(KeyCode.Escape));
 				Visit(game, theme, "InterfaceSettings", () => Assert.True(game.TapObject("button_Settings")));
-				Visit(game, theme, "InterfaceMainMenu", () => Key(game, KeyCode.Escape));
+				Visit(game, theme, "InterfaceMainMenu", () => game.Key(KeyCode.Escape));
 				Visit(game, theme, "InterfaceProfile", () => TapWhenShown(game, "Profile"));
-				Visit(game, theme, "InterfaceMainMenu", () => Key(game, KeyCode.Escape));
+				Visit(game, theme, "InterfaceMainMenu", () => game.Key(KeyCode.Escape));
 				Visit(game, theme, "InterfaceFriends", () => TapWhenShown(game, "Play with friends"));
-				Visit(game, theme, "InterfaceMainMenu", () => Key(game, KeyCode.Escape));
+				Visit(game, theme, "InterfaceMainMenu", () => game.Key(KeyCode.Escape));
 				Visit(game, theme, "InterfaceMapLine", () => TapWhenShown(game, "Play online"));
 				Visit(game, theme, "InterfaceBuyLife", () => { game.Frames(2f); TapWhenShown(game, "Play"); });
-				Visit(game, theme, "InterfaceMapLine", () => Key(game, KeyCode.Escape));
-				Visit(game, theme, "InterfaceMainMenu", () => Key(game, KeyCode.Escape));
+				Visit(game, theme, "InterfaceMapLine", () => game.Key(KeyCode.Escape));
+				Visit(game, theme, "InterfaceMainMenu", () => game.Key(KeyCode.Escape));
 				Visit(game, theme, "InterfaceGame", () => TapWhenShown(game, "2 players"));
-				Visit(game, theme, "InterfacePauseMenu", () => Key(game, KeyCode.Escape));
+				Visit(game, theme, "InterfacePauseMenu", () => game.Key(KeyCode.Escape));
 				Visit(game, theme, "InterfaceGame", () => TapWhenShown(game, "Back"));
 				Visit(game, theme, "InterfaceWin", () => PlayToTheEnd(game));
-				Visit(game, theme, "InterfaceMainMenu", () => Key(game, KeyCode.Escape));
+				Visit(game, theme, "InterfaceMainMenu", () => game.Key(KeyCode.Escape));
 				OpenThemes(game);
 			}
 			AssertNoErrorIn(game);
@@ -331,7 +323,7 @@ public class DecorTests
 			Assert.NotNull(GameHarness.LabelOf("Off"));
 
 			// Themes: the shrimp shrinks.
-			Key(game, KeyCode.Escape);
+			game.Key(KeyCode.Escape);
 			AssertBackgroundOn(game, 2, "InterfaceMainMenu");
 			game.Frames(1f);
 			OpenThemes(game);
@@ -355,7 +347,7 @@ public class DecorTests
 				TapWhenShown(game, "Play online");
 				AssertBackgroundOn(game, 2, "InterfaceMapLine");
 				Assert.True(game.Until(() => UnityEngine.Object.FindObjectsOfType<SeaFishCrowd.FishElemental>().Count(f => f.is_active) > 10, 15), "fish on visit " + visit);
-				Key(game, KeyCode.Escape);
+				game.Key(KeyCode.Escape);
 				AssertBackgroundOn(game, 2, "InterfaceMainMenu");
 			}
 		}
@@ -383,7 +375,7 @@ public class DecorTests
 					OpenThemes(game);
 					Preview(game, theme);
 					TapWhenShown(game, "Select");
-					Visit(game, theme, "InterfaceMainMenu", () => Key(game, KeyCode.Escape));
+					Visit(game, theme, "InterfaceMainMenu", () => game.Key(KeyCode.Escape));
 				}
 				Visit(game, theme, "InterfaceGame", () => TapWhenShown(game, "2 players"));
 				game.Frames(1f);
@@ -411,7 +403,7 @@ public class DecorTests
 				}
 				Assert.True(seen, Names[theme] + " reaction");
 
-				Visit(game, theme, "InterfacePauseMenu", () => Key(game, KeyCode.Escape));
+				Visit(game, theme, "InterfacePauseMenu", () => game.Key(KeyCode.Escape));
 				TapWhenShown(game, "Yes");
 				AssertBackgroundOn(game, theme, "InterfaceMainMenu");
 			}

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Net.Http;
 using System.Text.Json;
 using GameServerStandIn;
 using UnityEngine;
@@ -20,28 +19,13 @@ public class DuelTests
 
 	/// <summary>The opponent's client as the server sees it. Board positions are kept as Bob sees them (his
 	/// pieces at the bottom), the mirror of Alice's.</summary>
-	sealed class Opponent
+	sealed class Opponent : ProtocolClient
 	{
-		readonly HttpClient http = new HttpClient();
-		readonly string url;
-		readonly string device;
 		readonly List<string> inbox = new List<string>();
 		int counter;
-		public readonly string Uid;
 		public Vector2[] Board;
 
-		public Opponent(GameServer server, string name)
-		{
-			url = server.Url;
-			device = "device-of-" + name;
-			Uid = Post("/login/", "name", "token_seed1", "pass", "pass", "udid", device).Split(':')[1];
-			Command("set_start_data", "nickName", name);
-		}
-
-		public string Command(string com, params string[] fields)
-		{
-			return Post("/command/", fields.Concat(new[] { "com", com, "uid", Uid }).ToArray());
-		}
+		public Opponent(GameServer server, string name) : base(server, name, name) { }
 
 		/// <summary>A duel message as NetGame.SendToEnemy writes it: tag#payload#0@counter.</summary>
 		public void Send(string tag, string payload)
@@ -64,7 +48,7 @@ public class DuelTests
 					return found;
 				}
 				game.Frames(0.2f);
-				string reply = Post("/listen/", "uid", Uid);
+				string reply = Listen();
 				if (reply.Length == 0) continue;
 				var message = JsonSerializer.Deserialize<Dictionary<string, string>>(reply);
 				inbox.Add(message["com"] == "mess" ? message["data"] : reply);
@@ -90,15 +74,6 @@ public class DuelTests
 				Board[i] = path.Last();
 			}
 			return trace;
-		}
-
-		string Post(string path, params string[] pairs)
-		{
-			var form = new List<KeyValuePair<string, string>>();
-			for (int i = 0; i + 1 < pairs.Length; i += 2) form.Add(new KeyValuePair<string, string>(pairs[i], pairs[i + 1]));
-			var request = new HttpRequestMessage(HttpMethod.Post, url + path) { Content = new FormUrlEncodedContent(form) };
-			request.Headers.Add("uid", device);
-			return http.Send(request).Content.ReadAsStringAsync().Result;
 		}
 
 		static string F(float v)
@@ -140,13 +115,8 @@ public class DuelTests
 	/// <summary>Alice from the start to the map line (main menu, login and catalogs, "Play online"); Bob logged in.</summary>
 	static Opponent OnTheMapLine(GameHarness game)
 	{
-		Assert.True(game.Until(() => GameHarness.Current is InterfaceMainMenu && ConnectionManager.IsConnected && Catalogs.is_loaded, 15));
-		var bob = new Opponent(game.Server, "Bob");
-		game.Frames(1f);
-		Assert.True(game.Tap("Play online"));
-		Assert.True(game.Until(() => GameHarness.Current is InterfaceMapLine, 5));
-		game.Frames(3f);
-		return bob;
+		game.OpenMapLine();
+		return new Opponent(game.Server, "Bob");
 	}
 
 	/// <summary>Alice (the game) taps Play on the first map; Bob gets ready on the same map and bet; both are paired

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using GameServerStandIn;
 using Xunit;
 
@@ -14,25 +13,9 @@ using Xunit;
 public class FriendsTests
 {
 	/// <summary>A friend's client as the server sees it: login, set_start_data with the Facebook id, commands and polls.</summary>
-	sealed class ProtocolFriend
+	sealed class ProtocolFriend : ProtocolClient
 	{
-		readonly HttpClient http = new HttpClient();
-		readonly string url;
-		readonly string device;
-		public readonly string Uid;
-
-		public ProtocolFriend(GameServer server, string name, string fbId)
-		{
-			url = server.Url;
-			device = "device-of-" + fbId;
-			Uid = Post("/login/", "name", "token_seed1", "pass", "pass", "udid", device).Split(':')[1];
-			Command("set_start_data", "nickName", name, "fb_id", fbId);
-		}
-
-		public string Command(string com, params string[] fields)
-		{
-			return Post("/command/", fields.Concat(new[] { "com", com, "uid", Uid }).ToArray());
-		}
+		public ProtocolFriend(GameServer server, string name, string fbId) : base(server, fbId, name, "fb_id", fbId) { }
 
 		/// <summary>Polls while the game runs until a message holding text comes; null if none in about 10 s.</summary>
 		public string Await(GameHarness game, string text)
@@ -40,19 +23,10 @@ public class FriendsTests
 			for (int i = 0; i < 30; i++)
 			{
 				game.Frames(0.2f);
-				string message = Post("/listen/", "uid", Uid);
+				string message = Listen();
 				if (message.Contains(text)) return message;
 			}
 			return null;
-		}
-
-		string Post(string path, params string[] pairs)
-		{
-			var form = new List<KeyValuePair<string, string>>();
-			for (int i = 0; i + 1 < pairs.Length; i += 2) form.Add(new KeyValuePair<string, string>(pairs[i], pairs[i + 1]));
-			var request = new HttpRequestMessage(HttpMethod.Post, url + path) { Content = new FormUrlEncodedContent(form) };
-			request.Headers.Add("uid", device);
-			return http.Send(request).Content.ReadAsStringAsync().Result;
 		}
 	}
 

@@ -110,6 +110,25 @@ public sealed class GameHarness : IDisposable
 		Frames(0.2f);
 	}
 
+	/// <summary>Presses and releases a key (Escape is the phone's Back).</summary>
+	public void Key(KeyCode key)
+	{
+		Host.KeyDown(key);
+		Frames(0.1f);
+		Host.KeyUp(key);
+		Frames(0.3f);
+	}
+
+	/// <summary>From the main menu once logged in and the catalogs are loaded, "Play online" opens the map line.</summary>
+	public void OpenMapLine()
+	{
+		Xunit.Assert.True(Until(() => Current is InterfaceMainMenu && ConnectionManager.IsConnected && Catalogs.is_loaded, 15));
+		Frames(1f);
+		Xunit.Assert.True(Tap("Play online"));
+		Xunit.Assert.True(Until(() => Current is InterfaceMapLine, 5));
+		Frames(3f);
+	}
+
 	/// <summary>Presses on the checker, holds, pulls back by pull (world units) and releases: a flick away from pull.</summary>
 	public void Flick(Checker checker, Vector2 pull)
 	{

@@ -22,15 +22,6 @@ public class MapLineTests
 	}
 
 	/// <summary>From the start to the map line: main menu, login and catalogs, "Play online".</summary>
-	static void OpenMapLine(GameHarness game)
-	{
-		Assert.True(game.Until(() => GameHarness.Current is InterfaceMainMenu && ConnectionManager.IsConnected && Catalogs.is_loaded, 15));
-		game.Frames(1f);
-		Assert.True(game.Tap("Play online"));
-		Assert.True(game.Until(() => GameHarness.Current is InterfaceMapLine, 5));
-		game.Frames(3f);
-	}
-
 	static int Count(List<string> log, string command)
 	{
 		lock (log) return log.Count(l => l.StartsWith("/command/ " + command + " "));
@@ -49,7 +40,7 @@ public class MapLineTests
 		var server = new List<string>();
 		using (var game = Start(server))
 		{
-			OpenMapLine(game);
+			game.OpenMapLine();
 			// The catalog's arrangement and paywalls: the first slot is map 3-01 at a stake of 25, the
 			// first paywall (order 12, 300 checkers) takes slot 12.
 			Assert.Equal(0, InterfaceMapLine.mredirect[0]);
@@ -68,9 +59,7 @@ public class MapLineTests
 			Assert.True(game.Tap("Your name"));
 			Host.TypeText("Tester");
 			game.Frames(0.1f);
-			Host.KeyDown(KeyCode.Return);
-			game.Frames(0.1f);
-			Host.KeyUp(KeyCode.Return);
+			game.Key(KeyCode.Return);
 			Assert.True(game.Until(() => GameHarness.Current is InterfaceMapLine, 3));
 			Assert.Equal("Tester", Settings.Name);
 			game.Frames(3f);
@@ -108,7 +97,7 @@ public class MapLineTests
 		using (var game = Start(server, "Tester"))
 		{
 			PlayerPrefs.SetInt("stat_wins", 2); // two wins before this one
-			OpenMapLine(game);
+			game.OpenMapLine();
 			int lives = Settings.Lives, matches = Settings.Matches;
 			Assert.True(game.Tap("Play"));
 			Assert.True(game.Until(() => Game.instance != null && GmMaster.State == GameState.readyToMove, 20));
@@ -159,7 +148,7 @@ public class MapLineTests
 		var server = new List<string>();
 		using (var game = Start(server, "Tester", 10))
 		{
-			OpenMapLine(game);
+			game.OpenMapLine();
 			Assert.Equal(10, Settings.Lives);
 
 			// Map 2 is above the player's level: it says so and Play stays on the map line.
@@ -198,7 +187,7 @@ public class MapLineTests
 		var server = new List<string>();
 		using (var game = Start(server, "Tester"))
 		{
-			OpenMapLine(game);
+			game.OpenMapLine();
 			int lives = Settings.Lives;
 			Assert.True(game.Tap("Play"));
 			Assert.True(game.Until(() => GameHarness.Current is InterfaceWaitEnemy, 3));
@@ -228,7 +217,7 @@ public class MapLineTests
 			Settings.str_lswins = "1;1;1;1;1;1;1;1;1;1;1;1";
 			Settings.pw_limit_temporary = 12;
 			Settings.Lives = 310;
-			OpenMapLine(game);
+			game.OpenMapLine();
 			Assert.Equal(13, InterfaceMapLine.plevel);
 			Assert.Equal(12, Generator.__paywall_bound);
 			// The line opens on level 13, past the paywall: closed.

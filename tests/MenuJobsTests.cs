@@ -47,9 +47,7 @@ public class MenuJobsTests
 			Assert.Contains("i\tsound_enabled\t0", File.ReadAllText(game.PrefsPath));
 
 			// Back returns to the main menu.
-			Host.KeyDown(KeyCode.Escape);
-			game.Frames(0.1f);
-			Host.KeyUp(KeyCode.Escape);
+			game.Key(KeyCode.Escape);
 			Assert.True(game.Until(() => GameHarness.Current is InterfaceMainMenu, 5));
 		}
 	}
@@ -69,22 +67,13 @@ public class MenuJobsTests
 
 			// The keyboard opens on the "Set Name" prompt: the player deletes it and types a name.
 			Assert.True(game.Tap("Set Name"));
-			for (int i = 0; i < "Set Name".Length; i++)
-			{
-				Host.KeyDown(KeyCode.Backspace);
-				game.Frames(GameHarness.Dt);
-				Host.KeyUp(KeyCode.Backspace);
-				game.Frames(GameHarness.Dt);
-			}
+			for (int i = 0; i < "Set Name".Length; i++) game.Key(KeyCode.Backspace);
 			Host.TypeText("Alice");
 			game.Frames(0.1f);
 			Assert.NotNull(GameHarness.LabelOf("Alice "));
 			var sent = new System.Collections.Concurrent.ConcurrentQueue<string>();
 			game.Server.Log = sent.Enqueue;
-			Host.KeyDown(KeyCode.Return);
-			game.Frames(0.1f);
-			Host.KeyUp(KeyCode.Return);
-			game.Frames(0.2f);
+			game.Key(KeyCode.Return);
 
 			Assert.Equal("Alice", Settings.Name);
 			Assert.Contains("s\tplayer_name\tAlice", File.ReadAllText(game.PrefsPath));
