@@ -124,8 +124,9 @@ public class MapLineTests
 			Assert.Equal(matches, Settings.Matches);
 			Assert.Equal(3, Settings.Wins);
 			Assert.True(game.Until(() => Count(server, "finish_battle") == 1, 3));
-			// The code counts a map win only in GameRoom.hz; a map-line game is GameRoom.map.
-			Assert.Equal(0, Settings.GetLSWin(0));
+			// The win counts for its map; the first map's one pass win raises the player's level.
+			Assert.Equal(1, Settings.GetLSWin(0));
+			Assert.Equal(2, Settings.PLevel);
 			// No ad is ever ready, so none is offered.
 			Assert.Null(AdvertisementManager.instance);
 			Assert.Null(GameObject.Find("play_video"));
@@ -138,6 +139,11 @@ public class MapLineTests
 			Assert.Equal(1, PlayerPrefs.GetInt("is_rated", 0));
 			Assert.True(game.Until(() => GameHarness.Current is InterfaceMapLine, 3));
 			Assert.False(Cyborg.Alive());
+			// The next map is playable now: the line moves to it, and tapping it starts the search.
+			game.Frames(3f);
+			Assert.Equal(2, InterfaceMapLine.plevel);
+			Assert.True(game.Tap("2"));
+			Assert.True(game.Until(() => GameHarness.Current is InterfaceWaitEnemy, 3));
 		}
 	}
 

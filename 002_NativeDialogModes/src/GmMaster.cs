@@ -357,7 +357,7 @@ public class GmMaster : MonoBehaviour
                         // Win counters and the rating prompt only advance when online; the prize
                         // itself is paid either way.
                         Settings.Wins++;
-                        if (groom == GameRoom.hz)
+                        if (groom == GameRoom.map)
                         {
                             Settings.IncLSWin(current_map);
                         }
