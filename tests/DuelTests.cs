@@ -348,6 +348,9 @@ public class DuelTests
 			Assert.True(game.Tap("Next"));
 			Assert.True(game.Until(() => GameHarness.Current is InterfaceMapLine, 5));
 			game.Frames(3f);
+			// The win opened the second map and the line moved to it; Bob waits on the first.
+			Assert.True(game.Tap("1"));
+			game.Frames(1.5f);
 			lives = Settings.Lives;
 			int matches = Settings.Matches;
 			PlayAgainst(game, bob, server);
