@@ -148,13 +148,19 @@ public class Sprite : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The renderer's local rectangle is the quad: size wide and high, shifted off centre by the
-	/// pivot. The engine stand-in has no public member yet to set a renderer's local rectangle
-	/// (its Renderer.size is internal), so until it has one the renderer keeps the stand-in's
-	/// default 1 by 1 box, centred.
+	/// Writes the quad into the object's own mesh, which the renderer's bounds come from: size wide
+	/// and high, shifted off centre by the pivot.
 	/// </summary>
 	void UpdateBounds()
 	{
 		if (meshRenderer == null) return;
+		MeshFilter meshFilter = gameObject.GetComponent<MeshFilter>();
+		if (meshFilter == null)
+		{
+			meshFilter = gameObject.AddComponent<MeshFilter>();
+		}
+		Vector2 min = new Vector2(-pivot.x * size.x, -pivot.y * size.y);
+		Vector2 max = min + size;
+		meshFilter.mesh.vertices = new Vector3[] { min, new Vector3(max.x, min.y, 0), max, new Vector3(min.x, max.y, 0) };
 	}
 }

@@ -1,4 +1,4 @@
-// Part of the Unity engine stand-in: Renderer, MeshRenderer, SpriteRenderer and TextMesh (no drawing; bounds for layout).
+// Part of the Unity engine stand-in: Renderer, MeshRenderer, SpriteRenderer, TextMesh, MeshFilter and Mesh (no drawing; bounds for layout).
 using System;
 
 namespace UnityEngine
@@ -7,8 +7,8 @@ namespace UnityEngine
     public enum TextAlignment { Left, Center, Right }
 
     /// <summary>
-    /// Draws nothing. Its bounds are the world box of a local rectangle: a TextMesh's text box on the same object,
-    /// else a SpriteRenderer's sprite (texture pixels / 100), else the local size (prefab field size=w,h;
+    /// Draws nothing. Its bounds are the world box of a local rectangle: the mesh of a MeshFilter on the same object,
+    /// else a TextMesh's text box, else a SpriteRenderer's sprite (texture pixels / 100), else the local size (prefab field size=w,h;
     /// default 1 by 1), centred. An inactive object's bounds are empty.
     /// </summary>
     public class Renderer : Component
@@ -39,6 +39,8 @@ namespace UnityEngine
         /// <summary>The local rectangle (min, max in x/y) before the transform.</summary>
         internal virtual void LocalRect(out Vector2 min, out Vector2 max)
         {
+            MeshFilter mf = GetComponent<MeshFilter>();
+            if (mf != null && mf.sharedMesh != null) { Bounds mb = mf.sharedMesh.bounds; min = mb.min; max = mb.max; return; }
             TextMesh tm = GetComponent<TextMesh>();
             if (tm != null) { tm.LocalRect(out min, out max); return; }
             Vector2 s = size.x > 0 || size.y > 0 ? size : Vector2.one;
@@ -62,6 +64,51 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer { }
+
+    /// <summary>Holds the mesh its object's renderer takes its bounds from.</summary>
+    public class MeshFilter : Component
+    {
+        [SerializeField] Mesh shared;
+        Mesh ownInstance;
+
+        public Mesh sharedMesh { get => shared; set => shared = value; }
+
+        /// <summary>Like Unity: the first read makes this filter its own copy of the shared mesh (a new mesh if none).</summary>
+        public Mesh mesh
+        {
+            get
+            {
+                if (shared == null || !ReferenceEquals(shared, ownInstance))
+                {
+                    ownInstance = new Mesh();
+                    if (shared != null) { ownInstance.name = shared.name + " Instance"; ownInstance.vertices = shared.vertices; }
+                    shared = ownInstance;
+                }
+                return shared;
+            }
+            set => shared = value;
+        }
+    }
+
+    /// <summary>Vertices only (nothing is drawn); setting them recalculates the bounds, as in Unity.</summary>
+    public class Mesh : Object
+    {
+        Vector3[] verts = new Vector3[0];
+
+        public Vector3[] vertices
+        {
+            get => (Vector3[])verts.Clone();
+            set
+            {
+                verts = (Vector3[])value.Clone();
+                var b = new Bounds(verts.Length > 0 ? verts[0] : Vector3.zero, Vector3.zero);
+                foreach (Vector3 v in verts) b.Encapsulate(v);
+                bounds = b;
+            }
+        }
+
+        public Bounds bounds { get; set; }
+    }
 
     /// <summary>Starts with Unity's shared default sprite material.</summary>
     public class SpriteRenderer : Renderer
