@@ -113,6 +113,34 @@ public class FriendsTests
 	}
 
 	[Fact]
+	public void OpenFriendsListFollowsAFriendWhoSignsInAndStartsADuel()
+	{
+		if (Isolated.Enter(this)) return;
+		using (var server = new GameServer { PollHoldSeconds = 0.5 })
+		{
+			server.Start();
+			using (var game = SignedIn(server))
+			{
+				FriendEntry bobEntry = Friend("Bob Local");
+				Assert.False(bobEntry.is_app_installed);
+
+				// Bob signs in while the list is open: the server's notes make him an online player there.
+				var bob = new ProtocolFriend(server, "Bob Local", "1000002");
+				Assert.True(game.Until(() => bobEntry.is_online, 10));
+				Assert.True(bobEntry.is_app_installed);
+				Assert.Equal(bob.Uid, bobEntry.uid_online);
+
+				// He is paired on the map line with another player: busy.
+				var dave = new ProtocolClient(server, "Dave", "Dave");
+				bob.Command("change_ready_status", "new_status", "1", "map", "0", "bet", "25");
+				dave.Command("change_ready_status", "new_status", "1", "map", "0", "bet", "25");
+				Assert.True(game.Until(() => bobEntry.is_busy, 10));
+				Assert.True(GameHarness.Current is InterfaceFriends);
+			}
+		}
+	}
+
+	[Fact]
 	public void ChallengeFromAFriendReachesThePlayerAsARequest()
 	{
 		if (Isolated.Enter(this)) return;

@@ -33,7 +33,10 @@ namespace GameServerStandIn
                     case "update_device_info":
                         return "Completed";
                     case "set_player_progress":
+                        int level = p.PLevel, lives = p.SavedInt("_ch_cn", 125);
                         SaveProgress(p, f);
+                        if (p.PLevel != level || p.SavedInt("_ch_cn", 125) != lives)
+                            foreach (Player w in Watchers(p).Where(w => w.Told.ContainsKey(p))) SendProgress(w, p);
                         return "OK";
                     case "set_player_subscription":
                         int.TryParse(Field(f, "subscr_id"), out p.SubscrId);
@@ -70,8 +73,9 @@ namespace GameServerStandIn
                     case "send_message":
                         return Relay(p, Field(f, "target_contact_id"), Field(f, "message"));
                     case "get_players_datas":
-                        return PlayersDatas(Field(f, "ids_list"));
+                        return PlayersDatas(p, Field(f, "ids_list"));
                     case "get_players_statuses":
+                        foreach (Player q in Ids(Field(f, "ids_list"))) p.Told[q] = q.Status;
                         return string.Join(";", Ids(Field(f, "ids_list")).Select(q => q.Id + ":" + q.Status));
                     case "invite_friend":
                         foreach (Player q in Ids(Field(f, "f_uid")).Where(q => q != p))
@@ -141,13 +145,44 @@ namespace GameServerStandIn
             }
         }
 
-        /// <summary>Players who linked one of the Facebook ids ('a','b') through set_start_data fb_id.</summary>
-        string PlayersDatas(string idsList)
+        /// <summary>Players who linked one of the Facebook ids ('a','b') through set_start_data fb_id; the asker is told
+        /// of their changes from now on.</summary>
+        string PlayersDatas(Player asker, string idsList)
         {
             var fbIds = new HashSet<string>(idsList.Split(',').Select(s => s.Trim().Trim('\'', '"')).Where(s => s.Length > 0));
+            asker.AskedFbIds.UnionWith(fbIds);
+            foreach (Player q in byId.Values.Where(q => fbIds.Contains(q.FbId))) asker.Told[q] = q.Status;
             return string.Join(";", byId.Values.Where(q => fbIds.Contains(q.FbId)).Select(q =>
                 q.Id + ":_fbi:" + q.FbId + ":_plv:" + Math.Max(1, q.PLevel) + ":_ccn:" + q.SavedInt("_ch_cn", 125)
                 + ":_lld:" + q.LastLogin.ToString("yyyy-MM-dd HH-mm-ss")));
+        }
+
+        /// <summary>The logged-in players who asked for p, by uid or by a Facebook id he has linked.</summary>
+        IEnumerable<Player> Watchers(Player p)
+        {
+            return byId.Values.Where(w => w != p && w.LoggedIn && (w.Told.ContainsKey(p) || (p.FbId.Length > 1 && w.AskedFbIds.Contains(p.FbId))));
+        }
+
+        /// <summary>Sends a "stat" note to each watcher of a player whose status (as get_players_statuses reports it)
+        /// changed since that watcher was last told; one who learns of the player only now, by a Facebook id linked
+        /// later, gets his "progress" note first.</summary>
+        void NoteStatuses()
+        {
+            foreach (Player p in byId.Values)
+                foreach (Player w in Watchers(p).ToList())
+                {
+                    int told;
+                    if (!w.Told.TryGetValue(p, out told)) SendProgress(w, p);
+                    if (w.Told.ContainsKey(p) && told == p.Status) continue;
+                    w.Told[p] = p.Status;
+                    Send(w, "com", "note", "data", "stat;" + p.Id + ";stat;" + p.Status);
+                }
+        }
+
+        void SendProgress(Player w, Player p)
+        {
+            Send(w, "com", "note", "data", "progress;" + p.Id + ";plevel;" + Math.Max(1, p.PLevel) + ";lives;" + p.SavedInt("_ch_cn", 125)
+                + ";fb_id;" + p.FbId + ";_lld;" + p.LastLogin.ToString("yyyy-MM-dd HH-mm-ss"));
         }
 
         string Relay(Player p, string target, string message)

@@ -9,6 +9,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace GameServerStandIn
@@ -36,6 +37,7 @@ namespace GameServerStandIn
         int nextPlayerId = 1001;
         int nextDuelId = 1;
         HttpListener listener;
+        Timer statusTimer;
 
         /// <summary>Starts listening on 127.0.0.1:port; port 0 picks a free port. Returns the port.</summary>
         public int Start(int port = 0)
@@ -53,12 +55,15 @@ namespace GameServerStandIn
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
             Task.Run(AcceptLoop);
+            // A player whose polls stop goes offline with no request of his: his watchers are told on this beat.
+            statusTimer = new Timer(_ => { lock (gate) NoteStatuses(); }, null, 5000, 5000);
             return port;
         }
 
         public void Stop()
         {
             if (listener == null) return;
+            statusTimer.Dispose();
             lock (gate)
                 foreach (Player p in byId.Values)
                     if (p.Poll != null) p.Poll.TrySetResult(true);
@@ -120,6 +125,7 @@ namespace GameServerStandIn
                 else if (path == "listen") reply = await Listen(Field(form, "uid"));
                 else if (path == "command") reply = Command(Field(form, "com"), Field(form, "uid"), form);
                 else { ctx.Response.StatusCode = 404; reply = "Not found"; }
+                lock (gate) NoteStatuses();
                 if (path != "listen" || reply.Length > 0)
                     Log?.Invoke("/" + path + "/ " + Field(form, "com") + " uid=" + (path == "login" ? device : Field(form, "uid")) + " -> " + Shorten(reply));
             }
@@ -172,6 +178,8 @@ namespace GameServerStandIn
                 }
                 Drop(p);
                 p.Outbox.Clear();
+                p.Told.Clear();
+                p.AskedFbIds.Clear();
                 if (p.Poll != null) p.Poll.TrySetResult(true);
                 p.LoggedIn = true;
                 p.LastLogin = DateTime.Now;

@@ -32,6 +32,10 @@ namespace GameServerStandIn
         public string ReadyMap = "-1";
         public string ReadyBet = "0";
         public Duel Duel;
+        /// <summary>Facebook ids this player asked about (get_players_datas): one linked later makes its player known.</summary>
+        public readonly HashSet<string> AskedFbIds = new HashSet<string>();
+        /// <summary>The players this player asked about, with the status it was last told of each.</summary>
+        public readonly Dictionary<Player, int> Told = new Dictionary<Player, int>();
         /// <summary>Friend invitations this player sent: target id → (map, bet).</summary>
         public readonly Dictionary<int, (string map, string bet)> Invites = new Dictionary<int, (string, string)>();
 
