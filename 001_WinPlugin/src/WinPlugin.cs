@@ -349,9 +349,16 @@ namespace WinPlugin {
 
         public static void openURL(string URL, OpenURLResult callback) { }
 
-        public static void rateIt() { }
+        /// <summary>
+        /// This machine has no store app: rateIt and showAppInTheStore print the store page they would open.
+        /// </summary>
+        public static void rateIt() {
+            Console.WriteLine("Store: review page of " + GetBundleName());
+        }
 
-        public static void showAppInTheStore() { }
+        public static void showAppInTheStore() {
+            Console.WriteLine("Store: product page of " + GetBundleName());
+        }
 
         public static string getBuildVersion() {
             return "0.0";

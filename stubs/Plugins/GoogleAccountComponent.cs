@@ -1,5 +1,5 @@
 // Stand-in for the maker's platform sign-in (GoogleAccountComponent, Google Play Games account): nobody is
-// ever signed in; Login calls back false at once (DESIGN.md "Services with fixed answers").
+// ever signed in; Login calls back false at once (no platform sign-in service can be had on this machine).
 using System;
 using UnityEngine;
 

@@ -1,5 +1,5 @@
 // Stand-in for the maker's licence check (LicenseCheckComponent, the store's licence server): it always
-// refuses. No key, setting or start passes it (DESIGN.md "Services with fixed answers").
+// refuses, as the licence check stays in force. No key, setting or start passes it.
 using System;
 using UnityEngine;
 

@@ -1,5 +1,6 @@
 // Stand-in for the maker's plugin system (PluginParameters): the build's settings, fixed to the Windows Store
-// build (DESIGN.md "The start"), not a debug build. Not the maker's code; written from the callers.
+// build (the program runs as that build, whose platform plugin is 001_WinPlugin), not a debug build. Not the
+// maker's code; written from the callers.
 public class PluginParameters
 {
     public static PluginParameters pluginParameters = new PluginParameters();
