@@ -33,9 +33,9 @@ namespace GameServerStandIn
                     case "update_device_info":
                         return "Completed";
                     case "set_player_progress":
-                        int level = p.PLevel, lives = p.SavedInt("_ch_cn", 125);
+                        int level = p.PLevel, lives = p.Checkers;
                         SaveProgress(p, f);
-                        if (p.PLevel != level || p.SavedInt("_ch_cn", 125) != lives)
+                        if (p.PLevel != level || p.Checkers != lives)
                             foreach (Player w in Watchers(p).Where(w => w.Told.ContainsKey(p))) SendProgress(w, p);
                         return "OK";
                     case "set_player_subscription":
@@ -75,8 +75,9 @@ namespace GameServerStandIn
                     case "get_players_datas":
                         return PlayersDatas(p, Field(f, "ids_list"));
                     case "get_players_statuses":
-                        foreach (Player q in Ids(Field(f, "ids_list"))) p.Told[q] = q.Status;
-                        return string.Join(";", Ids(Field(f, "ids_list")).Select(q => q.Id + ":" + q.Status));
+                        List<Player> asked = Ids(Field(f, "ids_list")).ToList();
+                        foreach (Player q in asked) p.Told[q] = q.Status;
+                        return string.Join(";", asked.Select(q => q.Id + ":" + q.Status));
                     case "invite_friend":
                         foreach (Player q in Ids(Field(f, "f_uid")).Where(q => q != p))
                         {
@@ -151,9 +152,10 @@ namespace GameServerStandIn
         {
             var fbIds = new HashSet<string>(idsList.Split(',').Select(s => s.Trim().Trim('\'', '"')).Where(s => s.Length > 0));
             asker.AskedFbIds.UnionWith(fbIds);
-            foreach (Player q in byId.Values.Where(q => fbIds.Contains(q.FbId))) asker.Told[q] = q.Status;
-            return string.Join(";", byId.Values.Where(q => fbIds.Contains(q.FbId)).Select(q =>
-                q.Id + ":_fbi:" + q.FbId + ":_plv:" + Math.Max(1, q.PLevel) + ":_ccn:" + q.SavedInt("_ch_cn", 125)
+            List<Player> found = byId.Values.Where(q => fbIds.Contains(q.FbId)).ToList();
+            foreach (Player q in found) asker.Told[q] = q.Status;
+            return string.Join(";", found.Select(q =>
+                q.Id + ":_fbi:" + q.FbId + ":_plv:" + Math.Max(1, q.PLevel) + ":_ccn:" + q.Checkers
                 + ":_lld:" + q.LastLogin.ToString("yyyy-MM-dd HH-mm-ss")));
         }
 
@@ -173,7 +175,7 @@ namespace GameServerStandIn
                 {
                     int told;
                     if (!w.Told.TryGetValue(p, out told)) SendProgress(w, p);
-                    if (w.Told.ContainsKey(p) && told == p.Status) continue;
+                    else if (told == p.Status) continue;
                     w.Told[p] = p.Status;
                     Send(w, "com", "note", "data", "stat;" + p.Id + ";stat;" + p.Status);
                 }
@@ -181,7 +183,7 @@ namespace GameServerStandIn
 
         void SendProgress(Player w, Player p)
         {
-            Send(w, "com", "note", "data", "progress;" + p.Id + ";plevel;" + Math.Max(1, p.PLevel) + ";lives;" + p.SavedInt("_ch_cn", 125)
+            Send(w, "com", "note", "data", "progress;" + p.Id + ";plevel;" + Math.Max(1, p.PLevel) + ";lives;" + p.Checkers
                 + ";fb_id;" + p.FbId + ";_lld;" + p.LastLogin.ToString("yyyy-MM-dd HH-mm-ss"));
         }
 

@@ -51,6 +51,12 @@ namespace GameServerStandIn
             get { return !Online ? 0 : (Duel != null ? 2 : 1); }
         }
 
+        /// <summary>The checkers of his last progress (125, a new player's, before any).</summary>
+        public int Checkers
+        {
+            get { return SavedInt("_ch_cn", 125); }
+        }
+
         public int SavedInt(string key, int def)
         {
             string v;
