@@ -31,8 +31,8 @@ public class Button : MonoBehaviour
     if(visibility != val){
        visibility = val; 
 
-       activeSprite.visible = val;
-       backSprite.visible = val;
+       activeSprite.visible = val && !hover;
+       backSprite.visible = val && hover;
     }
     }
 
