@@ -302,7 +302,7 @@ public class C2Collision {
 	public PWComposit CompositByDirection(float _s_ang){
 		Vector2 r_t = Logic.vrot(t_pos - s_pos, -_s_ang);
 		float rr 		= s_rad + t_rad;
-		float _l_free	= c_dir.magnitude - Mathf.Sqrt(rr*rr - r_t.y * r_t.y);
+		float _l_free	= r_t.x - Mathf.Sqrt(rr*rr - r_t.y * r_t.y);
 
 		Vector2 _cpos	=  s_pos - new Vector2(Mathf.Cos(_s_ang + Mathf.PI), Mathf.Sin(_s_ang + Mathf.PI)) * _l_free;
 		Vector2 _c_dir	= t_pos - _cpos;
@@ -336,6 +336,7 @@ public class C2Collision {
 		for(int i=0; i<compose_steps; i++){
 			if(_tnorm > composits[c_index + i].tnorm){continue;}
 
+			p_index		= i;
 			if(i > 0){
 				p_index 	= i - 1;
 				weight		= Mathf.Abs(_tnorm - composits[c_index + p_index].tnorm) / Mathf.Abs(composits[c_index + i].tnorm - composits[c_index + p_index].tnorm);
@@ -943,7 +944,7 @@ public class C2Collision {
 	public void sym_angles_for_direction(float _s_ang, float _s_pow, bool _is_log = false){
 		Vector2 r_t = Logic.vrot(t_pos - s_pos, -_s_ang);
 		float rr 		= s_rad + t_rad;
-		sym_lfree		= c_dir.magnitude - Mathf.Sqrt(rr*rr - r_t.y * r_t.y);
+		sym_lfree		= r_t.x - Mathf.Sqrt(rr*rr - r_t.y * r_t.y);
 
 		Vector2 _cpos	=  s_pos - new Vector2(Mathf.Cos(_s_ang + Mathf.PI), Mathf.Sin(_s_ang + Mathf.PI)) * sym_lfree;
 		Vector2 _c_dir	= t_pos - _cpos;
