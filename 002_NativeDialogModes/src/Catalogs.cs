@@ -157,8 +157,9 @@ public class Catalogs
 	{
         is_loaded = success;
         is_load_in_progress = false;
-		if (load_action != null) load_action();
+		Action pending_action = load_action;
         load_action = null;
+		if (pending_action != null) pending_action();
         if (action_result != null) action_result(success);
 	}
 	
