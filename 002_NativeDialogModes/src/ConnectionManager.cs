@@ -479,11 +479,12 @@ public class ConnectionManager : MonoBehaviour {
                eventData.Add("Order", "1");    
                FlurryComponent.LogEventWithParams(eventName, eventData);
             }
-
+            if (receiver != null)
+                receiver(request.error, false);
         }
         else
         {
-            // On error the receiver is never called, so callers waiting for it keep waiting.
+            // On error the receiver gets the error text with false; on success the reply text with true.
             if (receiver != null)
                 receiver(request.text,true);
         }
