@@ -192,7 +192,7 @@ public class FishBehavior : MonoBehaviour
 				this.vel.y = -this.vel.y;
 			}
 			float z = Mathf.Atan2(this.vel.y, Mathf.Abs(this.vel.x));
-			base.transform.localEulerAngles = new Vector3(0f, 0f, this.direction * z * 0.0174532924f);
+			base.transform.localEulerAngles = new Vector3(0f, 0f, this.direction * z * 57.29578f);
 			break;
 		}
 		case FishBehavior.FBType.Nau:
