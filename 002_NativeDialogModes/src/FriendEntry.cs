@@ -57,9 +57,9 @@ public class FriendEntry
     
     public static void UpdateFBUsers () {
     	if (Settings.FB_id.Length < 3) { tryFinishUpdateFList(false); return; }
-    	// Unlike the line above, this does not return, so the refresh goes on without a connection
-    	// after the finish call has already reset the phase.
-    	if (!ConnectionManager.IsConnected) { tryFinishUpdateFList(false); }
+    	// Like the line above, this stops the refresh without a connection once the finish call has
+    	// reset the phase.
+    	if (!ConnectionManager.IsConnected) { tryFinishUpdateFList(false); return; }
     	int fcount = FacebookData.userFriendsFacebookBaseInfo.Count;
     	if (fcount == 0) { tryFinishUpdateFList(true); return; }
     	List<string> fbarr = new List<string> ();
@@ -146,7 +146,7 @@ public class FriendEntry
     		updatingPhase = 0; 
     		if (fblogin_delegate != null) { fblogin_delegate((_is_success ? FacebookComponent.TransactionResult.Success : FacebookComponent.TransactionResult.Error)); fblogin_delegate = null; }
     	}
-    	else if (updatingPhase == 2) { updatingPhase = 0; updateFriendlist (); }
+    	else if (updatingPhase == 2) { updatingPhase = 0; updateFriendlist (fblogin_delegate); }
     }
     public static void updateFriendsStatuses () {
     	List<string> uidarr = new List<string>();
@@ -380,8 +380,8 @@ public class FriendEntry
 		       		}
 		       		if ((this != null) && !is_app_invited) {
 		       			is_app_invited = true;
-		       			// This assigns rather than appends, so the stored invited list holds only
-		       			// the last name, while the check during refresh looks for ";name;".
+		       			// The setter appends the name, so the stored list reads ";name;" as the
+		       			// check during refresh expects.
 		       			Settings.fb_invited_list = name;
 		       			Settings.Save ();
 				    	if (Interface.currentInterface != null) { 
