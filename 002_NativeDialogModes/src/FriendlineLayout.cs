@@ -211,7 +211,7 @@ public class FriendlineLayout : MonoBehaviour
 					Attach(null);
 					// The element joins the first layout showing its new level and is brought to
 					// the front; with no match it stays detached.
-					foreach (FriendlineLayout layout in FriendlineLayout.list) if (layout.level==lvl) {
+					foreach (FriendlineLayout layout in FriendlineLayout.list) if (layout!=null && layout.level==lvl) {
 							Attach(layout);
 							layout.PopFriend(sid);
 							break;
