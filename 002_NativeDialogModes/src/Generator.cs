@@ -383,7 +383,7 @@ public class Generator
         {
             foreach (MapStruct mss in maps)
             {
-                if (mss.name.Equals(mname))
+                if (mname.Equals(mss.name))
                 {
                     return mss;
                 }
