@@ -219,6 +219,7 @@ public class GmMaster : MonoBehaviour
         // Guarded so the stake and match are deducted once per session even if called again.
         if (!is_bid_maked)
         {
+            is_checker_prize = false;
             // Outside tournaments the checker activity plays for free and pays a prize from the
             // score instead.
             if (Settings.AB_type == ActivityType.CHECKER && tournament_id < 0)
