@@ -81,6 +81,7 @@ class HoverInterface : MonoBehaviour
 					// Each of the eight dots pops in one-eighth of the intro later than the
 					// previous one.
 					float t = (startAnimation/MAX_ANIMATION_TIME*8 - i + 1.0f/6f)%8;
+					if (t < 0) t = 0;
 					if (t > 6) t = 8.16666666f - t - 1;
 					if (t > 1) t = 1;
 					sprite[i].transform.localScale = Vector3.one*t;
@@ -104,7 +105,7 @@ class HoverInterface : MonoBehaviour
 						t *= 4;
 						if (t > 1) t = 1;
 					}
-					sprite[i].transform.localScale = Vector3.one*t;
+					sprite[i].transform.localScale = Vector3.one*Mathf.Max(t, 0);
 				}
 				
 				// Rotation steps 45 degrees per second, one dot position, offset to continue from
@@ -121,7 +122,7 @@ class HoverInterface : MonoBehaviour
 				for (int i = 0; i < 8; i++){
 					float t = (1.0f - endAnimation/MAX_ANIMATION_TIME)*8 - (7-i);
 					if (t > 1) t = 1;
-					sprite[i].transform.localScale = Vector3.one*t;
+					sprite[i].transform.localScale = Vector3.one*Mathf.Max(t, 0);
 					// The object is destroyed once a dot's scale reaches exactly zero during the
 					// closing animation.
 					if (t == 0) Destroy(instance.gameObject);
