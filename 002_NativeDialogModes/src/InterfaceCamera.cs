@@ -59,6 +59,7 @@ public class InterfaceCamera : MonoBehaviour
 		if ( instance != null )
 		{
 			worldSpace = new Vector2(Screen.width, Screen.height) * (instance.cameraHeight / Screen.height);
+			screenSize = Screen.height;
 		}
 	}
 	
