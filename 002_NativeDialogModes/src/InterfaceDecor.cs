@@ -203,12 +203,13 @@ public class InterfaceDecor : Interface {
     }
 	
 	/// <summary>
-	/// Escape returns straight to the main menu without restoring the decor as ReturnToMainMenu
+	/// Escape returns straight to the main menu, restoring the decor as ReturnToMainMenu
 	/// does.
 	/// </summary>
 	void Update () {
         if (Input.GetKeyUp(KeyCode.Escape)){ 
             toLeft = false;
+            StyleScheme.MakeupBack(StyleScheme.current);
             Interface.Create<InterfaceMainMenu>(true);
         }
 	}
