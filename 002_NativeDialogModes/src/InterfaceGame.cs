@@ -46,9 +46,9 @@ public class InterfaceGame : Interface
         transform.localScale = Vector3.one * tmp_aspectScale;
         float filterMultiplayer = SmileManager.is_layout_constricted ? 1 : -1;
         Menulabel.labelMesh.characterSize = 0.1f;
-        // The last term is the slide-in offset. With filterMultiplayer at -1 it is 2 +
-        // 2*animationTimer/MAX_START_ANIMATION_TIME, which gives 2 at timer 0 and 4 at timer 0.4.
-        Menulabel.transform.localPosition = new Vector3(-aspect / tmp_aspectScale + 0.3f, vertical / tmp_aspectScale - MAX_START_ANIMATION_TIME + (2f - 2f * animationTimer / MAX_START_ANIMATION_TIME * filterMultiplayer) , 0f);
+        // The last term is the slide-in offset. With filterMultiplayer at -1 it is 2 -
+        // 2*animationTimer/MAX_START_ANIMATION_TIME, which gives 2 at timer 0 and 0 at timer 0.4.
+        Menulabel.transform.localPosition = new Vector3(-aspect / tmp_aspectScale + 0.3f, vertical / tmp_aspectScale - MAX_START_ANIMATION_TIME + ((filterMultiplayer < 0 ? 2 : 0) - 2f * animationTimer / MAX_START_ANIMATION_TIME * -filterMultiplayer) , 0f);
         playerABack.transform.localPosition = new Vector3(-aspect / tmp_aspectScale + 0.6f + menu_animation_time + (is_wide ? 1 : 0), -vertical / tmp_aspectScale + MAX_START_ANIMATION_TIME + 0.45f + (is_wide ? 0 : 1) - (2f - 2f * animationTimer / MAX_START_ANIMATION_TIME), -0.6f);
         playerBBack.transform.localPosition = new Vector3(aspect / tmp_aspectScale - 0.6f - menu_animation_time, vertical / tmp_aspectScale - MAX_START_ANIMATION_TIME - 0.45f + (2f - 2f * animationTimer / MAX_START_ANIMATION_TIME), -0.6f);
         Vector3 cl_left, cl_right;
