@@ -287,7 +287,7 @@ public class InterfaceMainMenu : Interface
 					};
 				}
 				else
-					GmMaster.StartWaitingRandomNetGame ();
+					GmMaster.StartWaitingGroupplayGame ();
 				
 			} else {
 				if (!ConnectionManager.IsConnected || ConnectionManager.isSoftReset) MakeBlink (ServerNotResponds.ins.gameObject);
