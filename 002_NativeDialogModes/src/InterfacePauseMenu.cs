@@ -22,6 +22,8 @@ public class InterfacePauseMenu : Interface
 
 	public bool is_training_pause = false;
 
+	private bool connectionLost = false;
+
 	void Start()
 	{
 		animator = Utils.Create<MenuAnimator> (this.transform, "menu_animator");
@@ -143,8 +145,9 @@ public class InterfacePauseMenu : Interface
 
 		// On connection loss the game is stopped before the main menu is created, so no match
 		// keeps running behind it.
-		if (World.useInternet && !GmMaster.isGameLocal && !ConnectionManager.IsConnected) 
+		if (!connectionLost && World.useInternet && !GmMaster.isGameLocal && !ConnectionManager.IsConnected) 
 		{
+			connectionLost = true;
 			Interface.toLeft = true;
 			Interface.fromLeft = false;
 			GmMaster.Stop();
