@@ -118,7 +118,7 @@ public class InterfaceTournamentLine : Interface
 				// Buying lives and cancelling both rebuild this screen, entering from the left.
 				InterfaceBuyLife.action_complete = InterfaceBuyLife.action_back;
 			}
-			else if(Settings.Matches > 0)
+			else if(Settings.Matches > 0 && tour_switch == 0)
 			{
 				// The flag value 1 also marks a join as in progress. The life-counter callback
 				// adds 2 only while this is above 0, so a failed join (reset to 0) cannot later
@@ -393,7 +393,7 @@ public class InterfaceTournamentLine : Interface
 		}
 		
 		MBallWave.UpdateWaves();
-		float[] trans = MBallWave.GetTransposition(SchemsManager.schemes.Count);
+		float[] trans = MBallWave.GetTransposition(tournam_cnt);
 		for(int i = 0; i < sp_map.Length; i++)
 		{
 			sp_map[i].transform.localPosition = map_vpos[i] + new Vector3(0f, trans[i] * mp_dist, 0f);
