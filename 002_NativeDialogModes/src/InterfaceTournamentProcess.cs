@@ -159,13 +159,12 @@ public class InterfaceTournamentProcess : Interface
 
 	/// <summary>
 	/// Shortens the name one character at a time, adding "...", until its width fits between the
-	/// body line and the board. A name that never fits would shrink until Substring gets a negative
-	/// length.
+	/// body line and the board. A name that never fits stops shrinking once only "..." is left.
 	/// </summary>
 	private void setNameLength(int i){
 		int shift = 1;
 		lb_names[i].SetText(TournamentReflection.players[i].name);
-		while(lb_names[i].renderer.bounds.size.x / Interface.whk > (ifc_lshift - 0.6f*sp_board.scale.x*Interface.whk)){
+		while(shift <= TournamentReflection.players[i].name.Length && lb_names[i].renderer.bounds.size.x / Interface.whk > (ifc_lshift - 0.6f*sp_board.scale.x*Interface.whk)){
 			lb_names[i].SetText(TournamentReflection.players[i].name.Substring(0, TournamentReflection.players[i].name.Length - shift) + "...");
 			shift++;
 		}
