@@ -283,8 +283,8 @@ public class LifeCounter : MonoBehaviour
             tm_restore = 999;
 
             if (lb_mine!=null) {
-                // Moves the collect and time labels off-screen while counting. They come back only
-                // when the labels are rebuilt with a positive restore time.
+                // Moves the collect and time labels off-screen while counting. The time label comes
+                // back when the labels are rebuilt with a positive restore time.
                 lb_mine.transform.localPosition = new Vector3(-555,-555,-555);
             }
 
@@ -498,9 +498,13 @@ public class LifeCounter : MonoBehaviour
             }
 
             if (tm_accrual > 0) {
-                // The pop-up is re-anchored every frame to the right of the matches text, because
+                // The pop-up is re-anchored every frame to the right of its counter text, because
                 // that text width can change while the pop-up is shown.
-                zeroPoint = instance.lb_matches.transform.localPosition + new Vector3 (instance.lb_matches.renderer.bounds.size.x / Interface.whk + 0.2f, 0, 0);
+                if (parent_name.Equals ("checkers")) {
+                    zeroPoint = instance.lb_lives.transform.localPosition + new Vector3 (instance.lb_lives.renderer.bounds.size.x + 0.2f, 0, 0);
+                } else {
+                    zeroPoint = instance.lb_matches.transform.localPosition + new Vector3 (instance.lb_matches.renderer.bounds.size.x / Interface.whk + 0.2f, 0, 0);
+                }
                 AccrualLabelTransform.localPosition = zeroPoint + new Vector3 (label_extents + 0.15f, 0.02f * Interface.whk, 0);
                 tm_accrual -= Time.deltaTime;
                 // The first second overshoots through a sine bump from 0 to 1. The second second
