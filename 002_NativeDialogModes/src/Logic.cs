@@ -113,7 +113,7 @@ public class Logic {
 		_ans1.y -= _d;
 		_ans2.x -= _d;
 		_ans2.y -= _d;
-		while (_ans2.x < -Mathf.PI*2)
+		while (_ans2.y < 0)
 		{
 			_ans2.x += Mathf.PI*2;
 			_ans2.y += Mathf.PI*2;
@@ -145,7 +145,7 @@ public class Logic {
 		_ans1.y -= _d;
 		_ans2.x -= _d;
 		_ans2.y -= _d;
-		while (_ans2.x < -Mathf.PI*2)
+		while (_ans2.y < 0)
 		{
 			_ans2.x += Mathf.PI*2;
 			_ans2.y += Mathf.PI*2;
@@ -186,6 +186,7 @@ public class Logic {
 						ans[i] = _ret;
 						ans.RemoveAt(j);
 						n --;
+						j = i + 1;
 					}
 					else
 					j+=1;
@@ -290,14 +291,16 @@ public class Logic {
 		}
 		else 
 		{
+			int cnt = 0;
 			foreach (Transform child in obj.transform) 
 			{
 				if (child.renderer) 
 				{
 					center += child.gameObject.renderer.bounds.center;
+					cnt++;
 				}
 			}			
-			center /= obj.transform.childCount; //center is average center of children
+			if (cnt > 0) center /= cnt; //center is average center of children
 		}
 		
 		//Now you have a center, calculate the bounds by creating a zero sized 'Bounds', 
