@@ -231,7 +231,7 @@ public class MBallWave {
 	public static float pos_final () {
 		float lpos = gshift;
 		foreach (MBallWave w in list) {
-			lpos += w.wsize;
+			lpos -= w.wsize;
 		}
 		return lpos;
 	}
