@@ -83,6 +83,8 @@ public class Music : MonoBehaviour
 					audio.Play();
 					this.playing				= true;
 					audio.volume				= volume;
+					this.volume					= volume;
+					this.needVolume				= volume;
 					
 					if (inMainThread)
 					{
