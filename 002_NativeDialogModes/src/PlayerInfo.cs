@@ -134,6 +134,7 @@ public class PlayerInfo
 	public void setFace ( string photoURL = "default" )
 	{
 		// The default picture is set first; the async load replaces it if a texture arrives.
+		Face = delegate { return (Texture2D) Resources.Load ( "Textures/anonimus" ); };
 		if ( photoURL != null && photoURL.Equals("default") || !LoginSupervisor.is_fb_loggedin && !PlatformSocialManager.is_PS_loggedin )
 		{
 			Face = delegate { return (Texture2D) Resources.Load ( "Textures/anonimus" ); };
