@@ -114,7 +114,7 @@ public class PreordainedMapline : MonoBehaviour
                             // affects all labels using it.
                             if (parent.mat_text_cosed == null)
                             {
-                                parent.mat_text_cosed = lb_text.renderer.material;
+                                parent.mat_text_cosed = new Material(lb_text.renderer.sharedMaterial);
                                 parent.mat_text_cosed.color = new Color(0.8f, 0f, 0f, 1f);
                             }
                             mat_text = parent.mat_text_cosed;
@@ -125,7 +125,7 @@ public class PreordainedMapline : MonoBehaviour
                     {
                         if (parent.mat_text_available == null)
                         {
-                            parent.mat_text_available = lb_text.renderer.material;
+                            parent.mat_text_available = new Material(lb_text.renderer.sharedMaterial);
                             parent.mat_text_available.color = new Color(0.05f, 0.73f, 0.05f, 1f);
                         }
                         mat_text = parent.mat_text_available;
@@ -135,7 +135,7 @@ public class PreordainedMapline : MonoBehaviour
                 {
                     if (parent.mat_text == null)
                     {
-                        parent.mat_text = lb_text.renderer.material;
+                        parent.mat_text = new Material(lb_text.renderer.sharedMaterial);
                         parent.mat_text.color = Color.white;
                     }
                     mat_text = parent.mat_text;
@@ -163,6 +163,8 @@ public class PreordainedMapline : MonoBehaviour
             }
             this.sp_back_white.SpriteMaterial = mat_w;
             this.is_visible = true;
+            this.sp_back_white.renderer.enabled = true;
+            this.lb_text.renderer.enabled = true;
         }
         /// <summary>
         /// Toggles only the background and label renderers, and only when the state changes; lock
