@@ -29,10 +29,11 @@ public class Rotator : MonoBehaviour
 
     public static void Show(GameObject parent, Vector3 _position, float _size = 1)
     {
-        // A new loader is built whenever the requested parent differs; the previous instance stops
-        // updating because Update only runs for the current instance.
+        // A new loader is built whenever the requested parent differs; the previous instance is
+        // destroyed.
         if (instance == null || instance.gameObject.transform.parent != parent.transform)
         {
+            if (instance != null) Destroy(instance.gameObject);
             instance = new GameObject("Rotator", typeof(Rotator)).GetComponent<Rotator>();
             instance.gameObject.layer = 8;
             instance.gameObject.name = "rotator";
@@ -103,6 +104,7 @@ public class Rotator : MonoBehaviour
 
                     if (localScale > 6) localScale = 8 - 0.83333333333333333333333333333333f - localScale;
                     if (localScale > 1) localScale = 1;
+                    if (localScale < 0) localScale = 0;
                     sprite[i].transform.localScale = Vector3.one * localScale;
                 }
             }
@@ -130,7 +132,7 @@ public class Rotator : MonoBehaviour
                             if (localScale > 1) localScale = 1;
                         }
 
-                        sprite[i].transform.localScale = Vector3.one * localScale;
+                        sprite[i].transform.localScale = Vector3.one * Mathf.Max(localScale, 0f);
                     }
 
                     transform.localRotation = Quaternion.Euler(0.0f, 0.0f, -timer * 45 - 90 - 22.5f);
@@ -150,7 +152,7 @@ public class Rotator : MonoBehaviour
                     float localScale = (1f - endAnimation / MAX_ANIMATION_TIME) * 8 - (7 - i);
                     if (localScale > 1) localScale = 1;
 
-                    sprite[i].transform.localScale = Vector3.one * localScale;
+                    sprite[i].transform.localScale = Vector3.one * Mathf.Max(localScale, 0f);
 
                     // The last dot reaches exactly 0 only when endAnimation reaches
                     // MAX_ANIMATION_TIME, so the object is destroyed at the end of the shrink.
