@@ -40,7 +40,7 @@ public class Scrolll : MonoBehaviour
 	public float val_fixed
 	{ get { float res = val;  
 		    if (res < 0) res = 0;
-		    if (res > snap_steps) res = snap_steps;
+		    if (res > val_mx) res = val_mx;
 		    // Snapping happens only with more than one step; one_step is val_mx / snap_steps.
 		    if (snap_steps > 1)
             { float one_step = val_mx / snap_steps;
@@ -52,7 +52,7 @@ public class Scrolll : MonoBehaviour
 	}
 
 	public float val_step
-	{ get { float res = val;
+	{ get { float res = val / (val_mx / snap_steps);
             return res;
         }
 	  set { val = value * (val_mx / snap_steps); }
