@@ -118,8 +118,8 @@ public class SeaBubbles : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Scans the pool from a random start for an idle bubble. The caller must make sure one is
-	/// free, because element stays null otherwise.
+	/// Scans the pool from a random start for an idle bubble. Returns null when none is
+	/// free.
 	/// </summary>
 	private BubbleElemental MakeElement()
 	{
@@ -130,7 +130,7 @@ public class SeaBubbles : MonoBehaviour
 			int g = (i + j) % cnt_max;
 			if (list[g] != null && !list[g].is_active) element = list[g];
 		}
-		element.Activate(gen_pos);
+		if (element != null) element.Activate(gen_pos);
 		
 		return element;
 	}
@@ -140,6 +140,7 @@ public class SeaBubbles : MonoBehaviour
 		if (ins != null)
 		{
 			BubbleElemental bbl = ins.MakeElement();
+			if (bbl == null) return;
 			bbl.pos = new Vector2(
 			    pos.x / AnimatedBG.cam_x,
 			    pos.y / AnimatedBG.cam_y
