@@ -52,7 +52,6 @@ public class SeaFishCrowd : MonoBehaviour
         {
             fishlist [i] = null;
         }
-        FishElemental.cnt_active = 0;
     }
 
     void Awake ()
@@ -309,7 +308,10 @@ public class SeaFishCrowd : MonoBehaviour
 
     void OnDestroy ()
     {
-        Dissolve ();
+        if (ins == this)
+        {
+            Dissolve ();
+        }
     }
 
     public class FishElemental : MonoBehaviour
@@ -339,7 +341,7 @@ public class SeaFishCrowd : MonoBehaviour
 
         /// <summary>
         /// Shared count of active fish across all crowds. Fish still swimming when their crowd is
-        /// destroyed are never Disactivated, so Dissolve sets the count back to 0 with the pool.
+        /// destroyed are never Disactivated, so each takes itself off the count in OnDestroy.
         /// </summary>
         public static int cnt_active = 0;
 
@@ -381,6 +383,15 @@ public class SeaFishCrowd : MonoBehaviour
             is_active = false;
             cnt_active --;
             animator.StopPlayback ();
+        }
+
+        void OnDestroy ()
+        {
+            if (is_active)
+            {
+                is_active = false;
+                cnt_active --;
+            }
         }
 
         void Start ()
