@@ -67,15 +67,16 @@ public class SocialEntity : MonoBehaviour
 			return;
 		}
 		loginActs.Add(loginAct);
-		// A caller that arrives while a login is already running is still told "FAIL" at once, yet
-		// stays queued and is called again by OnLoginFinish.
+		// A caller that arrives while a login is already running stays queued and is called by
+		// OnLoginFinish.
 		if (!is_login_progress && BaseFunctions.IsNetworkAvailable())
 		{
 			is_login_progress = true;
 			StartCoroutine(LoginEnumerator());
 		}
-		else
+		else if (!is_login_progress)
 		{
+			loginActs.Remove(loginAct);
 			loginAct(net, "FAIL");
 		}
 	}
@@ -160,10 +161,10 @@ public class SocialEntity : MonoBehaviour
 			}
 		}
 
-		// async_process is still 1 from the earlier step here, so this wait loop does not hold for
-		// the callback.
+		// async_process is reset before the request, so this wait loop holds for the callback.
 		if (!IsGranted(SocialPermission.Friends))
 		{
+			async_process = 0;
 			Debug.Log("Get Friends Permissions...");
 			component.GetPermissions(new SocialPermission[] { SocialPermission.Friends }, (SocialPermission[] new_permissions) =>
 			{
@@ -182,7 +183,7 @@ public class SocialEntity : MonoBehaviour
 		{
 			async_process = 0;
 			Debug.Log("Get Friends Data...");
-			component.ReadFriends(iteraction_act);
+			component.ReadFriends((bool result) => { async_process = result ? 1 : -1; });
 			while (async_process == 0)
 			{
 				yield return false;
@@ -207,17 +208,19 @@ public class SocialEntity : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Clears the in-progress flag before calling the queued actions, then empties the queue so
+	/// Clears the in-progress flag and empties the queue before calling the queued actions, so
 	/// each is called once.
 	/// </summary>
 	public void OnLoginFinish(string result)
 	{
 		is_login_progress = false;
-		foreach (Action<SocialNet, string> act in loginActs)
+		login_result = result;
+		List<Action<SocialNet, string>> acts = new List<Action<SocialNet, string>>(loginActs);
+		loginActs.Clear();
+		foreach (Action<SocialNet, string> act in acts)
 		{
 			act(net, result);
 		}
-		loginActs.Clear();
 	}
 
 	public void SetConnectionTimeout(float _tm, Action<bool> on_timeout) { }
