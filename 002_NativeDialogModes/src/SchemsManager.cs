@@ -54,9 +54,9 @@ public class SchemsManager : MonoBehaviour
 						float cLogicalAspect = ((float)Screen.width) / ((float)Screen.height);
 						if (cLogicalAspect > 1) cLogicalAspect = 1 / cLogicalAspect;
 						
-						// 0.066 is far below any real screen ratio (a 16:9 screen folds to
-						// 0.5625), so in practice "back_wide" is always chosen here.
-						if (cLogicalAspect >= 0.066f)
+						// Screens from 2:3 (0.66) toward square take "back_wide"; longer ones,
+						// such as 16:9 (0.5625), take "back_tall".
+						if (cLogicalAspect >= 0.66f)
 						{
 							layer_name = "back_wide";
 						} else

@@ -83,7 +83,7 @@ public class StyleScheme: MonoBehaviour
 				float aspect =  (float)Screen.width /  (float)Screen.height;
 				if (aspect > 1f)
 					aspect = 1f/aspect;
-				if (aspect >= 0.066f)
+				if (aspect >= 0.66f)
 					_path = "back_wide";
 				else 
 					_path = "back_tall";
