@@ -146,7 +146,7 @@ public class TournamentReflection: MonoBehaviour
 			}
 
 			// A defeated player follows the furthest live round as an observer.
-			if ( tself.is_defeated && max_live_round > tround ) {
+			if ( tself != null && tself.is_defeated && max_live_round > tround ) {
 				tround = max_live_round;
 				can_showNext = true;
 
@@ -156,7 +156,7 @@ public class TournamentReflection: MonoBehaviour
 			}
 		}
 		
-		if (  tself.is_defeated && data.Contains( "map" ) )
+		if (  tself != null && tself.is_defeated && data.Contains( "map" ) )
 		{
 			// вынужденно перешел на observer-mode
 			map_nm = int.Parse( (string)data[ "map" ] );
