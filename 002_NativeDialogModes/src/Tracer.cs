@@ -166,7 +166,7 @@ public class Tracer : MonoBehaviour
 		if (record && checkers != null) 
 		{
 			SetCurrentPosition(frameCount);
-			frameCount++;
+			if (frameCount < max_frames) frameCount++;
 		}
 		
 		if (is_play && checkers != null)
