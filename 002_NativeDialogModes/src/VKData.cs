@@ -68,11 +68,13 @@ public class VKData
     {
         friendsInfo.Clear();
 
-        IDictionary N = (IDictionary)MiniJSON_dortador.jsonDecode(jsonString);
+        IDictionary N = MiniJSON_dortador.jsonDecode(jsonString) as IDictionary;
 
-        if (N.Contains("response"))
+        if (N != null && N.Contains("response"))
         {
-            IDictionary D = (IDictionary)N["response"];
+            IDictionary D = N["response"] as IDictionary;
+            if (D == null)
+                return false;
 
             // Numbers come from the decoder as double and are cast down; a count of 0 returns true
             // with no friends.
