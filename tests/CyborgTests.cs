@@ -101,4 +101,22 @@ public class CyborgTests
 			Assert.Equal(-1, SmileManager.ins.show_smile_index);
 		}
 	}
+
+	[Fact]
+	public void ShotPredictionMeetsTheTargetWhereTheDiscsTouch()
+	{
+		Host.Reset();
+		C2Collision.initiate();
+		// Head-on (normal angle 0) is the table's first sample: the target is driven straight on.
+		PWComposit headOn = C2Collision.GetCompositByNormal(0f, 0, 0);
+		Assert.Equal(0f, headOn.tnorm);
+		Assert.Equal(0f, headOn.t_Dan);
+
+		// A shot 0.1 rad off the line of centres: the shell stops where the two discs touch.
+		C2Collision shot = new C2Collision {
+			ck_shell = Utils.Create<Checker>(null, "shell"), ck_targ = Utils.Create<Checker>(null, "target"),
+			s_pos = Vector2.zero, t_pos = new Vector2(2f, 0f), s_rad = C2Collision.rads[0], t_rad = C2Collision.rads[0] };
+		shot.sym_angles_for_direction(0.1f, 5f);
+		Assert.Equal(shot.s_rad + shot.t_rad, (shot.t_pos - shot.sym_collpos).magnitude, 4);
+	}
 }

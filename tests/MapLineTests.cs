@@ -211,6 +211,31 @@ public class MapLineTests
 	}
 
 	[Fact]
+	public void WaitScreenLoaderDotsGrowAndShrinkWithinTheirSize()
+	{
+		if (Isolated.Enter(this)) return;
+		var server = new List<string>();
+		using (var game = Start(server, "Tester"))
+		{
+			game.OpenMapLine();
+			// Each frame on the wait screen and, after Back, of the loader's shrink: no dot is drawn mirrored
+			// (scale below 0) or above its size.
+			bool within = true;
+			Func<bool> watch = () => {
+				if (Rotator.instance != null)
+					foreach (Transform dot in Rotator.instance.transform) within &= dot.localScale.x >= 0f && dot.localScale.x <= 1f;
+				return false;
+			};
+			Assert.True(game.Tap("Play"));
+			Assert.True(game.Until(() => GameHarness.Current is InterfaceWaitEnemy, 3));
+			game.Until(watch, 1f);
+			Assert.True(game.Tap("Back"));
+			game.Until(watch, 1f);
+			Assert.True(within);
+		}
+	}
+
+	[Fact]
 	public void PaywallOpensWithCheckersAndItsPurchaseGoesToTheStore()
 	{
 		if (Isolated.Enter(this)) return;

@@ -33,4 +33,16 @@ public class ServerTests
 			Assert.True(ConnectionManager.IsConnected);
 		}
 	}
+
+	[Fact]
+	public void LoginWithNoServerReportsTheNetworkError()
+	{
+		if (Isolated.Enter(this)) return;
+		using (var game = new GameHarness(withServer: false))
+		{
+			// The failed login request is answered, so the game hears that the network is lost.
+			Assert.True(game.Until(() => game.LogHas("Logout NetworkError"), 15));
+			Assert.False(ConnectionManager.IsConnected);
+		}
+	}
 }
