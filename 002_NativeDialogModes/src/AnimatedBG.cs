@@ -82,17 +82,17 @@ public class AnimatedBG : MonoBehaviour
 			}
 			// Maps local y into 0..1 across the camera height, so higher pieces start their slide
 			// at a different time than lower ones.
-			float num = this.f_pos.y / cam_2y + 0.5f;
-			float num2 = 0f;
+			float yk = this.f_pos.y / cam_2y + 0.5f;
+			float shift_x = 0f;
 			if (this.delegateShiftAppers != null)
 			{
-				num2 = this.delegateShiftAppers(this, num, tk, directionOut, cam_2x, dirK);
+				shift_x = this.delegateShiftAppers(this, yk, tk, directionOut, cam_2x, dirK);
 			}
 			else
 			{
-				num2 = AnimatedBG.anim_SplineShiftAppers(num, tk, directionOut, 0.58f) * cam_2x * dirK;
+				shift_x = AnimatedBG.anim_SplineShiftAppers(yk, tk, directionOut, 0.58f) * cam_2x * dirK;
 			}
-			this.obj.localPosition = this.f_pos + new Vector3(num2, 0f, 0f);
+			this.obj.localPosition = this.f_pos + new Vector3(shift_x, 0f, 0f);
 		}
 	}
 
@@ -209,27 +209,26 @@ public class AnimatedBG : MonoBehaviour
 
 	public static float anim_SplineShiftAppers(float yk, float tk, bool directionOut, float hhei = 0.58f)
 	{
-		float num = 0.4f;
-		float num2 = 1f - num;
+		float delay = 0.4f;
+		float span = 1f - delay;
 		// Each piece starts after a delay of (1 - yk) * 0.4 and then takes 0.6 of the time.
 		// Example: yk = 0.5, tk = 0.5 gives (0.5 - 0.2) / 0.6 = 0.5.
-		float num3 = (tk - (1f - yk) * num) / num2;
-		if (num3 < 0f)
+		float t = (tk - (1f - yk) * delay) / span;
+		if (t < 0f)
 		{
-			num3 = 0f;
+			t = 0f;
 		}
-		if (num3 > 1f)
+		if (t > 1f)
 		{
-			num3 = 1f;
+			t = 1f;
 		}
 		if (directionOut)
 		{
-			num3 = 1f - num3;
+			t = 1f - t;
 		}
 		// Subtracting sin(pi*t)*hhei bends the path, so at t = 0.5 the result is 0.5 - 0.58 =
 		// -0.08, a small back-swing. Both ends remain 0 and 1.
-		float num4 = num3 - Mathf.Sin(num3 * 3.14159274f) * hhei;
-		return num4;
+		return t - Mathf.Sin(t * Mathf.PI) * hhei;
 	}
 
 	public virtual bool AnimateInterface(Interface newInterface)
