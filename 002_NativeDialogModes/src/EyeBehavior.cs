@@ -52,16 +52,16 @@ public class EyeBehavior : MonoBehaviour
 			this.MakeDirection(new Vector2(0f, 0f));
 			return;
 		}
-		int num = CheckManager.checkers.Length;
+		int cnt = CheckManager.checkers.Length;
 		// Starts at a random index and wraps around, so the first non-null checker after it is
 		// chosen. If every entry is null, no target is set.
-		int num2 = (int)(UnityEngine.Random.value * (float)num);
-		for (int i = 0; i < num; i++)
+		int start = (int)(UnityEngine.Random.value * cnt);
+		for (int i = 0; i < cnt; i++)
 		{
-			int num3 = (i + num2) % num;
-			if (CheckManager.checkers[num3] != null)
+			int idx = (i + start) % cnt;
+			if (CheckManager.checkers[idx] != null)
 			{
-				this.MakeTarget(CheckManager.checkers[num3].transform);
+				this.MakeTarget(CheckManager.checkers[idx].transform);
 				break;
 			}
 		}
@@ -82,7 +82,7 @@ public class EyeBehavior : MonoBehaviour
 	private void Update()
 	{
 		this.tm_look -= Time.deltaTime;
-		Vector3 vector = base.transform.parent.TransformPoint(this.spos);
+		Vector3 center = base.transform.parent.TransformPoint(this.spos);
 		if (this.imitator != null)
 		{
 			this.pos = this.imitator.pos;
@@ -93,22 +93,22 @@ public class EyeBehavior : MonoBehaviour
 			{
 				// The distance is divided by fdest, so targets closer than fdest give a direction
 				// shorter than 1 and a smaller eye offset.
-				this.t_direction = (this.t_target.position - vector) / this.fdest;
+				this.t_direction = (this.t_target.position - center) / this.fdest;
 			}
-			Vector2 vector2 = this.t_direction;
-			if (vector2.magnitude > 1f)
+			Vector2 aim = this.t_direction;
+			if (aim.magnitude > 1f)
 			{
-				vector2 = vector2.normalized;
+				aim = aim.normalized;
 			}
-			Vector2 vector3 = vector2 - this.pos;
+			Vector2 to_aim = aim - this.pos;
 			// The step is capped at 0.5 * vel per second, which gives a smooth approach instead of
 			// a jump.
-			Vector2 a = (!(vector3.magnitude < 0.5f)) ? (vector3.normalized * 0.5f) : vector3;
-			this.pos += a * this.vel * Time.deltaTime;
+			Vector2 step = (!(to_aim.magnitude < 0.5f)) ? (to_aim.normalized * 0.5f) : to_aim;
+			this.pos += step * this.vel * Time.deltaTime;
 		}
 		Vector3 lossyScale = base.transform.parent.lossyScale;
 		// Both axes are scaled by the parent's x scale, so an uneven parent scale does not squash
 		// the eye offset.
-		base.transform.position = vector + new Vector3(this.pos.x * this.rad.x * Mathf.Abs(lossyScale.x), this.pos.y * this.rad.y * Mathf.Abs(lossyScale.x), 0f);
+		base.transform.position = center + new Vector3(this.pos.x * this.rad.x * Mathf.Abs(lossyScale.x), this.pos.y * this.rad.y * Mathf.Abs(lossyScale.x), 0f);
 	}
 }
