@@ -125,23 +125,23 @@ public class FishBehavior : MonoBehaviour
 	public void UpdatePositions()
 	{
 		// Wide screens scale the fish down to 80%.
-		float num = AnimatedBG.cam_scl * ((!AnimatedBG.is_wide) ? 1f : 0.8f);
+		float scl = AnimatedBG.cam_scl * ((!AnimatedBG.is_wide) ? 1f : 0.8f);
 		if (this.type == FishBehavior.FBType.Shark || this.type == FishBehavior.FBType.Crab)
 		{
-			base.transform.localScale = new Vector3(-this.direction, 1f, 1f) * 0.3f * this.size * num;
+			base.transform.localScale = new Vector3(-this.direction, 1f, 1f) * 0.3f * this.size * scl;
 		}
 		else if (this.type == FishBehavior.FBType.fish_sound)
 		{
-			base.transform.localScale = new Vector3(-this.direction, 1f, 1f) * 0.21f * this.size * num;
+			base.transform.localScale = new Vector3(-this.direction, 1f, 1f) * 0.21f * this.size * scl;
 		}
 		else if (this.type == FishBehavior.FBType.Nau)
 		{
 			// Nau mirrors on y and ignores size.
-			base.transform.localScale = new Vector3(1f, this.direction, 1f) * 0.25f * num;
+			base.transform.localScale = new Vector3(1f, this.direction, 1f) * 0.25f * scl;
 		}
 		else
 		{
-			base.transform.localScale = new Vector3(this.direction, 1f, 1f) * 0.3f * this.size * num;
+			base.transform.localScale = new Vector3(this.direction, 1f, 1f) * 0.3f * this.size * scl;
 		}
 	}
 
@@ -191,13 +191,13 @@ public class FishBehavior : MonoBehaviour
 			{
 				this.vel.y = -this.vel.y;
 			}
-			float z = Mathf.Atan2(this.vel.y, Mathf.Abs(this.vel.x));
-			base.transform.localEulerAngles = new Vector3(0f, 0f, this.direction * z * 57.29578f);
+			float tilt = Mathf.Atan2(this.vel.y, Mathf.Abs(this.vel.x));
+			base.transform.localEulerAngles = new Vector3(0f, 0f, this.direction * tilt * Mathf.Rad2Deg);
 			break;
 		}
 		case FishBehavior.FBType.Nau:
 			this.pos0 = new Vector2(Mathf.Sign(-this.direction) * 1.5f, UnityEngine.Random.value * 0.7f);
-			this.ang = ((this.direction <= 0f) ? 3.14159274f : 0f) + UnityEngine.Random.value * 0.6f - 0.3f;
+			this.ang = ((this.direction <= 0f) ? Mathf.PI : 0f) + UnityEngine.Random.value * 0.6f - 0.3f;
 			this.vel = new Vector2(0f, 0f);
 			this.avel = new Vector2(0f, 0f);
 			this.v_ang = 0f;
@@ -358,9 +358,8 @@ public class FishBehavior : MonoBehaviour
 	private void Update()
 	{
 		float deltaTime = Time.deltaTime;
-		float num = AnimatedBG.cam_x;
-		float num2 = AnimatedBG.cam_y;
-		bool flag = false;
+		float cam_x = AnimatedBG.cam_x;
+		float cam_y = AnimatedBG.cam_y;
 		if (this.link != null && this.link.is_removing)
 		{
 			// A fish that is parked when removal starts stays hidden.
@@ -373,10 +372,10 @@ public class FishBehavior : MonoBehaviour
 				this.Sjebalbistro();
 			}
 			// The speed grows by about 4 * dt per frame, so the exit keeps accelerating.
-			float d = 1f + 4f * deltaTime;
-			this.vel *= d;
-			this.pos += new Vector2(this.vel.x / num, this.vel.y / num2) * deltaTime;
-			base.transform.localPosition = new Vector3(this.pos.x * num, this.pos.y * num2, this.zp);
+			float boost = 1f + 4f * deltaTime;
+			this.vel *= boost;
+			this.pos += new Vector2(this.vel.x / cam_x, this.vel.y / cam_y) * deltaTime;
+			base.transform.localPosition = new Vector3(this.pos.x * cam_x, this.pos.y * cam_y, this.zp);
 			return;
 		}
 		if (this.tm_wait > 0f || this.pos.x < -500f)
@@ -392,11 +391,10 @@ public class FishBehavior : MonoBehaviour
 		}
 		if (this.is_standart_float)
 		{
-			this.pos += new Vector2(this.vel.x / num, this.vel.y / num2) * deltaTime;
+			this.pos += new Vector2(this.vel.x / cam_x, this.vel.y / cam_y) * deltaTime;
 			if ((this.vel.x > 0f && this.pos.x > this.lr_border) || (this.vel.x < 0f && this.pos.x < -this.lr_border))
 			{
 				this.SetNextDirection();
-				flag = true;
 			}
 		}
 		switch (this.type)
@@ -415,12 +413,12 @@ public class FishBehavior : MonoBehaviour
 				}
 				if (this.link.animator.GetCurrentAnimatorStateInfo(0).IsName("idle"))
 				{
-					int num3 = UnityEngine.Random.Range(0, 7);
-					if (num3 == 0)
+					int pick = UnityEngine.Random.Range(0, 7);
+					if (pick == 0)
 					{
 						this.link.animator.Play("crab_jump");
 					}
-					else if (num3 == 1)
+					else if (pick == 1)
 					{
 						this.link.animator.Play("crab_idle_clap");
 					}
@@ -431,7 +429,7 @@ public class FishBehavior : MonoBehaviour
 				}
 				// A grounded crab's position comes from ang, which counts down from 4 to 0, and
 				// from the height of its bottom pivot, not from velocity.
-				this.pos = new Vector2(1f + (this.ang - 1.5f) / num, -1f + (base.transform.position.y - this.t_bottom.position.y) / num2);
+				this.pos = new Vector2(1f + (this.ang - 1.5f) / cam_x, -1f + (base.transform.position.y - this.t_bottom.position.y) / cam_y);
 			}
 			break;
 		case FishBehavior.FBType.fish_sound:
@@ -444,7 +442,7 @@ public class FishBehavior : MonoBehaviour
 		{
 			if (!this.is_external_control)
 			{
-				this.pos += new Vector2(this.vel.x / num, this.vel.y / num2) * deltaTime;
+				this.pos += new Vector2(this.vel.x / cam_x, this.vel.y / cam_y) * deltaTime;
 				this.ang += this.v_ang * deltaTime;
 				// Impulses decay each frame, and avel pulls toward y -1.5, which gives a slow
 				// sink.
@@ -462,26 +460,25 @@ public class FishBehavior : MonoBehaviour
 				if (this.pos.x < -2.8f || this.pos.x > 2.8f || this.pos.y < -1.8f || this.pos.y > 1.8f)
 				{
 					this.SetNextDirection();
-					flag = true;
 				}
 			}
 			// The eyes are counter-rotated by twice the body angle only when facing left. Facing
 			// right they are set to world 0.
-			this.t_eye_l.eulerAngles = new Vector3(0f, 0f, (this.direction <= 0f) ? (180f + this.ang * 57.29578f * 2f) : 0f);
-			this.t_eye_r.eulerAngles = new Vector3(0f, 0f, (this.direction <= 0f) ? (180f + this.ang * 57.29578f * 2f) : 0f);
-			base.transform.localEulerAngles = new Vector3(0f, 0f, this.ang * 57.29578f);
+			this.t_eye_l.eulerAngles = new Vector3(0f, 0f, (this.direction <= 0f) ? (180f + this.ang * Mathf.Rad2Deg * 2f) : 0f);
+			this.t_eye_r.eulerAngles = new Vector3(0f, 0f, (this.direction <= 0f) ? (180f + this.ang * Mathf.Rad2Deg * 2f) : 0f);
+			base.transform.localEulerAngles = new Vector3(0f, 0f, this.ang * Mathf.Rad2Deg);
 			break;
 		}
 		case FishBehavior.FBType.Scat:
 			// Scat bobs ±0.4 local units on a cosine of the distance travelled.
-			this.pos.y = this.pos0.y + Mathf.Cos((this.pos.x - this.pos0.x) * 2.7f) * 0.4f / num2;
+			this.pos.y = this.pos0.y + Mathf.Cos((this.pos.x - this.pos0.x) * 2.7f) * 0.4f / cam_y;
 			break;
 		case FishBehavior.FBType.Tourtle:
 			// Turtle speed depends on the animation's value_a. With value_a = 0 it moves backward
 			// at vel.x.
-			this.pos.x += this.vel.x * (this.anim_act.value_a * 0.13f - 1f) / num * deltaTime;
+			this.pos.x += this.vel.x * (this.anim_act.value_a * 0.13f - 1f) / cam_x * deltaTime;
 			break;
 		}
-		base.transform.localPosition = new Vector3(this.pos.x * num, this.pos.y * num2, this.zp);
+		base.transform.localPosition = new Vector3(this.pos.x * cam_x, this.pos.y * cam_y, this.zp);
 	}
 }
