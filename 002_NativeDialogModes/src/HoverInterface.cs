@@ -81,10 +81,9 @@ class HoverInterface : MonoBehaviour
 					// Each of the eight dots pops in one-eighth of the intro later than the
 					// previous one.
 					float t = (startAnimation/MAX_ANIMATION_TIME*8 - i + 1.0f/6f)%8;
-					if (t < 0) t = 0;
 					if (t > 6) t = 8.16666666f - t - 1;
 					if (t > 1) t = 1;
-					sprite[i].transform.localScale = Vector3.one*t;
+					sprite[i].transform.localScale = Vector3.one*Mathf.Max(t, 0);
 				}
 			}
 			else if (timer < maxTime)

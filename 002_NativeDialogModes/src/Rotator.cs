@@ -104,8 +104,7 @@ public class Rotator : MonoBehaviour
 
                     if (localScale > 6) localScale = 8 - 0.83333333333333333333333333333333f - localScale;
                     if (localScale > 1) localScale = 1;
-                    if (localScale < 0) localScale = 0;
-                    sprite[i].transform.localScale = Vector3.one * localScale;
+                    sprite[i].transform.localScale = Vector3.one * Mathf.Max(localScale, 0f);
                 }
             }
             else
